@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Mobs
+{
+	/// <summary>
+	/// Keeps each chunk's mob list in memory and marks every chunk written through SetIndexMobs in
+	/// dirt.
+	/// </summary>
+	public class MobDataKeeper
+	{
+		private Dictionary<ChunkIndex, List<MobInstanceData>> _loadedData;
+		private Dictionary<ChunkIndex, bool> dirt;
+
+		public MobDataKeeper()
+		{
+			_loadedData = new Dictionary<ChunkIndex, List<MobInstanceData>>();
+			dirt = new Dictionary<ChunkIndex, bool>();
+		}
+
+		/// <summary>
+		/// An unknown index gets a new empty list that is not stored, so changes to it stay local
+		/// until passed to SaveMobsForIndex.
+		/// </summary>
+		private List<MobInstanceData> GetIndexMobs(ChunkIndex chunkIndex)
+		{
+			if (_loadedData.ContainsKey(chunkIndex))
+			{
+				return _loadedData[chunkIndex];
+			}
+
+			return new List<MobInstanceData>();
+		}
+
+		/// <summary>
+		/// With append, the stored entries are added to the passed list before it replaces them.
+		/// Passing the stored list itself doubles its entries.
+		/// </summary>
+		private void SetIndexMobs(List<MobInstanceData> mobs, ChunkIndex index, bool append = false)
+		{
+			if (append)
+			{
+				mobs.AddRange(LoadMobsForIndex(index));
+			}
+			dirt[index] = true;
+			_loadedData[index] = mobs;
+		}
+
+		public void SaveMobsForIndex(List<MobInstanceData> mobs, ChunkIndex index, bool append = false)
+		{
+			SetIndexMobs(mobs, index, append);
+			SaveToFile();
+		}
+
+		public List<MobInstanceData> LoadMobsForIndex(ChunkIndex index)
+		{
+			return GetIndexMobs(index);
+		}
+
+		public string GetMobsFolder()
+		{
+			return $"{Application.persistentDataPath}/Mobs";
+		}
+
+		private void CheckAndCreateFolder()
+		{
+			if (!Directory.Exists(GetMobsFolder()))
+			{
+				Directory.CreateDirectory(GetMobsFolder());
+			}
+		}
+
+		public string GetFilePath(ChunkIndex index)
+		{
+			return $"{GetMobsFolder()}/{WorldSupervisor.instance.worldName}_mobs_{index}.json";
+		}
+
+		public void LoadFromFile()
+		{
+		}
+		
+		public void SaveToFile()
+		{
+		}
+	}
+}

@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using RandomNumbers;
+using Structures;
+using UnityEngine;
+using WorldGenerator;
+
+/// <summary>
+/// Indexes every structure and group by biom, type and size so random picks are lookups.
+/// </summary>
+public class StructureSupervisor : MonoBehaviour
+{
+    public StructureListHolder listHolder;
+    Dictionary<PixelColorsProvider.PixelType, List<StructureToPlace>> structuresForBioms;
+    Dictionary<Type, List<StructureToPlace>> structuresByType;
+    Dictionary<int, List<StructureToPlace>> structuresByBiomAndType;
+    Dictionary<string, StructureInfo> nameToInfo;
+    Dictionary<PixelColorsProvider.PixelType, List<StructureGroup>> groupsForBioms;
+    Dictionary<int, List<StructureGroup>> groupsByBiomsAndSize;
+
+    public List<StructureInfo> possibleStructures {
+        get {
+            return listHolder.structures;
+        }
+    }
+
+    public List<StructureGroup> possibleGroups {
+        get {
+            return listHolder.structuresGroup;
+        }
+    }
+
+    private void InitDictionaries() {
+        nameToInfo = new Dictionary<string, StructureInfo>();
+        structuresForBioms = new Dictionary<PixelColorsProvider.PixelType, List<StructureToPlace>>();
+        structuresByType = new Dictionary<Type, List<StructureToPlace>>();
+        groupsForBioms = new Dictionary<PixelColorsProvider.PixelType, List<StructureGroup>>();
+        groupsByBiomsAndSize = new Dictionary<int, List<StructureGroup>>();
+        structuresByBiomAndType = new Dictionary<int, List<StructureToPlace>>();
+        // Every biom and type or size combination gets an empty list up front, so the indexer
+        // lookups later never miss a key.
+        foreach (var pixelType in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
+            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)pixelType;
+            structuresForBioms.Add(colorType, new List<StructureToPlace>());
+            groupsForBioms.Add(colorType, new List<StructureGroup>());
+            foreach (var sizes in System.Enum.GetValues(typeof(SizeClass))) {
+                groupsByBiomsAndSize.Add(GetBiomSizeIndentifier(colorType, (SizeClass)sizes), new List<StructureGroup>());
+            }
+            foreach (var types in System.Enum.GetValues(typeof(Type))) {
+                structuresByBiomAndType.Add(GetBiomTypeIndentifier(colorType, (Type)types), new List<StructureToPlace>());
+            }
+        }
+        foreach (var item in System.Enum.GetValues(typeof(Type))) {
+            structuresByType[(Type)item] = new List<StructureToPlace>();
+        }
+    }
+
+    /// <summary>
+    /// Combined key relies on biom values staying below 315, otherwise two pairs could collide.
+    /// </summary>
+    int GetBiomSizeIndentifier(PixelColorsProvider.PixelType pixelType, SizeClass size) {
+        return (int)pixelType + (int)size * 315;
+    }
+
+    int GetBiomTypeIndentifier(PixelColorsProvider.PixelType pixelType, Type sType) {
+        return (int)pixelType + (int)sType * 315;
+    }
+
+    /// <summary>
+    /// Groups must run Init before they are indexed, because indexing reads the size class that
+    /// Init computes.
+    /// </summary>
+    public void Init() {
+        InitDictionaries();
+        InitGroups();
+        possibleStructures.ForEach(AddStructureToThings);
+        possibleGroups.ForEach(AddGroupToThings);
+    }
+
+    private void AddGroupToThings(StructureGroup structureGroup)
+    {
+        if (structureGroup == null) {
+            return;
+        }
+        foreach(var value in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
+            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)value;
+            // The biom is a flags value, so one entry can be listed under several bioms.
+            if (ShouldAddToBiom(structureGroup.allowedBioms, colorType)) {
+                groupsByBiomsAndSize[GetBiomSizeIndentifier(colorType, structureGroup.sizeClass)].Add(structureGroup);
+                groupsForBioms[colorType].Add(structureGroup);
+            }
+        }
+    }
+
+    void InitGroups() {
+        foreach (StructureGroup groupObj in possibleGroups) {
+            groupObj.Init();
+        }
+    }
+
+    private void AddStructureToThings(StructureInfo structure)
+    {
+        if (structure == null) {
+            return;
+        }
+        // The per-type list holds its own StructureToPlace copies, separate from the per-biom
+        // lists.
+        structuresByType[structure.type].Add(new StructureToPlace(structure));
+        // A duplicate name overwrites the earlier entry in the name lookup but keeps both in the
+        // lists.
+        nameToInfo[structure.structName] = structure;
+        foreach(var value in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
+            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)value;
+            if (ShouldAddToBiom(structure.biomFlags, colorType)) {
+                StructureToPlace placeStructure = new StructureToPlace(structure);
+                structuresForBioms[colorType].Add(placeStructure);
+                structuresByBiomAndType[GetBiomTypeIndentifier(colorType, structure.type)].Add(placeStructure);
+            }
+        }
+    }
+
+    bool ShouldAddToBiom(PixelColorsProvider.PixelType flagsValue, PixelColorsProvider.PixelType enumTest) {
+        return (flagsValue & enumTest) != 0;
+    }
+
+    public StructureInfo GetInfoByName(string name) {
+        if (nameToInfo.ContainsKey(name)) {
+            return nameToInfo[name];
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns null for unknown IDs; otherwise a fresh instance of the prefab each call.
+    /// </summary>
+    public BasicStructure GetStructureDoPlace(string id) {
+        BasicStructure structure = null;
+        if (nameToInfo.ContainsKey(id)) {
+            StructureInfo info = nameToInfo[id];
+            structure = GameObject.Instantiate(info.prefab).GetComponent<BasicStructure>();
+        }
+        return structure;
+    }
+
+    public StructureToPlace GetRandomStructure(Color color) {
+        return GetStructuresPerBiom(color).GetRandomItem();
+    }
+
+    public StructureToPlace GetRandomStructure(PixelColorsProvider.PixelType biom) {
+        return GetStructuresPerBiom(biom).GetRandomItem();
+    }
+
+    /// <summary>
+    /// An empty default StructureToPlace with a null structureInfo signals that nothing matches.
+    /// </summary>
+    public StructureToPlace GetRandomStructure(PixelColorsProvider.PixelType biom, RandomNumbersGenerator rng) {
+         List<StructureToPlace> structures = GetStructuresPerBiom(biom);
+         if (structures == null || structures.Count == 0) {
+            return new StructureToPlace();
+         }
+         return structures[rng.Range(0, structures.Count)];
+    }
+
+    public StructureToPlace GetRandomStructureOfType(PixelColorsProvider.PixelType biom, Structures.Type sType, RandomNumbersGenerator rng) {
+         List<StructureToPlace> structures = GetStructuresPerBiomOfType(biom, sType);
+         if (structures == null || structures.Count == 0) {
+            return new StructureToPlace();
+         }
+         return structures[rng.Range(0, structures.Count)];
+    }
+
+    public List<StructureToPlace> GetStructuresPerBiomOfType(PixelColorsProvider.PixelType biom, Structures.Type sType) {
+        return structuresByBiomAndType[GetBiomTypeIndentifier(biom, sType)];
+    }
+
+    public List<StructureToPlace> GetStructuresPerBiom(Color color) {
+        return GetStructuresPerBiom(PixelColorsProvider.ColorToPixelType(color));
+    }
+
+    public List<StructureToPlace> GetStructuresPerBiom(PixelColorsProvider.PixelType biom) {
+        if (structuresForBioms.ContainsKey(biom)) {
+            return structuresForBioms[biom];
+        }
+        return new List<StructureToPlace>();
+    }
+
+    public struct StructureToPlace {
+        public StructureInfo structureInfo;
+        public Vector3 offset;
+
+        public StructureToPlace(StructureInfo structureInfo, Vector3 offset)
+        {
+            this.structureInfo = structureInfo;
+            this.offset = offset;
+        }
+
+        public StructureToPlace(StructureInfo structureInfo) {
+            this.structureInfo = structureInfo;
+            offset = Vector3.zero;
+        }
+    }
+
+    public StructureGroup GetGroupByName(string nameToFind) {
+        return possibleGroups.Find((StructureGroup groupObj) => { return groupObj.structName == nameToFind; } );
+    }
+
+    /// <summary>
+    /// Returns null when no group fits the biom and size.
+    /// </summary>
+    public StructureGroup GetRandomGroup(PixelColorsProvider.PixelType biom, SizeClass size) {
+        int id = GetBiomSizeIndentifier(biom, size);
+        if (groupsByBiomsAndSize[id].Count > 0)
+            return groupsByBiomsAndSize[id].GetRandomItem();
+        return null;
+    }
+
+    public StructureGroup GetRandomGroup(Color color, SizeClass size) {
+        return GetRandomGroup(PixelColorsProvider.ColorToPixelType(color), size);
+    }
+
+    public StructureGroup GetRandomGroup(Color color) {
+        return GetGroupsPerBiom(color).GetRandomItem();
+    }
+
+    public StructureGroup GetRandomGroup(PixelColorsProvider.PixelType biom) {
+        return GetGroupsPerBiom(biom).GetRandomItem();
+    }
+
+    public List<StructureGroup> GetGroupsPerBiom(Color color) {
+        return GetGroupsPerBiom(PixelColorsProvider.ColorToPixelType(color));
+    }
+
+    public List<StructureGroup> GetGroupsPerBiom(PixelColorsProvider.PixelType biom) {
+        // Checks the structure map for the key but reads the group map; both are filled for the
+        // same bioms in InitDictionaries.
+        if (structuresForBioms.ContainsKey(biom)) {
+            return groupsForBioms[biom];
+        }
+        return new List<StructureGroup>();
+    }
+}
