@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using WorldGenerator;
+using Mobs;
 using UnityEngine;
 
 public class MobsSupervisor : MonoBehaviour

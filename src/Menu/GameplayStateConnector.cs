@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Common.Managers;
-using Common.UI;
 using UnityEngine.UI;
 using Common.Behaviours;
 using Common.Managers.States;
@@ -254,6 +253,66 @@ namespace Menu {
             instance.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             instance.transform.localScale = Vector3.one;
             return instanceBehaviour;
+        }
+    }
+
+    /// <summary>
+    /// The gameplay HUD: one button per GameplayButtons value (buttons[(int) type]), the pause
+    /// button, the developer panels, the event eater shown while frozen and the fly-time slider.
+    /// </summary>
+    public class GameplayStateConnector : MonoBehaviour {
+        public List<Button> buttons = new List<Button>();
+        public Button pauseButton;
+        public GameObject teleportPanel;
+        public GameObject fpsPanel;
+        public GameObject eventEater;
+        public Slider flySlider;
+        Interactable interactable;
+
+        public void Init(MovementButtons movement, GameplayMenuButtons menu, CameraButtons cameras) {
+            Wire(GameplayButtons.BagMenu, menu.OpenBagState);
+            Wire(GameplayButtons.Catalog, menu.OpenCatalogState);
+            pauseButton.onClick.AddListener(menu.OpenPauseState);
+            Wire(GameplayButtons.Fly, movement.Fly);
+            Wire(GameplayButtons.Jump, movement.Jump);
+            Wire(GameplayButtons.DebugFly, movement.DebugFly);
+            Wire(GameplayButtons.Walk, movement.Walk);
+            Wire(GameplayButtons.CameraThird, cameras.CameraThird);
+            Wire(GameplayButtons.CameraFirst, cameras.CameraFirst);
+            Wire(GameplayButtons.IsometricCamera, cameras.IsometricCamera);
+            Wire(GameplayButtons.Interact, () => interactable.Interact());
+        }
+
+        void Wire(GameplayButtons type, System.Action action) {
+            buttons[(int) type].onClick.AddListener(() => action());
+        }
+
+        public void EnableEventEater(bool enable) {
+            eventEater.SetActive(enable);
+        }
+
+        // Shown only while flying with a time limit: the share of the flying time left.
+        public void UpdateFlySlider() {
+            PlayerController player = WorldSupervisor.instance.GetPlayerScript();
+            PlayerMovement.MovementModeInformation info = player.currentMovementModeInformation;
+            flySlider.gameObject.SetActive(info.mode == PlayerMovement.MovementMode.Flying && !info.unlimited);
+            if (flySlider.gameObject.activeSelf) {
+                flySlider.value = player.movement.flyTimeLeft / player.movement.flyTime;
+            }
+        }
+
+        public void EnableOnlyTheseButtons(HashSet<GameplayButtons> toEnable) {
+            for (int i = 0; i < buttons.Count; i++) {
+                buttons[i].gameObject.SetActive(toEnable.Contains((GameplayButtons) i));
+            }
+        }
+
+        public void CheckInteractions(RuntimePlayerState state) {
+            interactable = state.activeInteractable;
+        }
+
+        public GameObject GetButton(GameplayButtons type) {
+            return buttons[(int) type].gameObject;
         }
     }
 }

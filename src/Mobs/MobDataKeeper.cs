@@ -78,10 +78,35 @@ namespace Mobs
 
 		public void LoadFromFile()
 		{
+			CheckAndCreateFolder();
+			string prefix = $"{WorldSupervisor.instance.worldName}_mobs_";
+			foreach (var path in Directory.GetFiles(GetMobsFolder(), prefix + "*.json"))
+			{
+				// The rest of the name is the index written as x_y_z.
+				var xyz = Path.GetFileNameWithoutExtension(path).Substring(prefix.Length).Split('_');
+				var index = new ChunkIndex(int.Parse(xyz[0]), int.Parse(xyz[1]), int.Parse(xyz[2]));
+				_loadedData[index] = JsonUtility.FromJson<MobInstanceDataList>(File.ReadAllText(path)).mobs;
+			}
 		}
 		
 		public void SaveToFile()
 		{
+			CheckAndCreateFolder();
+			foreach (var index in dirt.Keys)
+			{
+				var list = new MobInstanceDataList { mobs = _loadedData[index] };
+				File.WriteAllText(GetFilePath(index), JsonUtility.ToJson(list));
+			}
+			dirt.Clear();
 		}
+	}
+
+	/// <summary>
+	/// JsonUtility cannot write a bare list, so a chunk's file holds this wrapper.
+	/// </summary>
+	[System.Serializable]
+	public class MobInstanceDataList
+	{
+		public List<MobInstanceData> mobs;
 	}
 }

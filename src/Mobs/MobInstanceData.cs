@@ -11,7 +11,7 @@ namespace Mobs
 	public class MobInstanceData
 	{
 		public string prefabID;
-		private Vector2 _placePosition;
+		[SerializeField] private Vector2 _placePosition;
 		public WorldGenerator.PixelColorsProvider.PixelType biom;
 		public Vector3 positionOffset;
 		public float yRot;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Common;
-using Common.Async;
-using GameDefenition;
 using UnityEngine;
 using Structures;
 

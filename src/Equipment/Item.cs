@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Equipment
+{
+    public class Item : ScriptableObject
+    {
+        public string itemName;
+        public ItemTypes type;
+    }
+}

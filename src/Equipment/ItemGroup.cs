@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Equipment
+{
+    public class ItemGroup : ScriptableObject
+    {
+        public List<Item> items = new List<Item>();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Equipment
+{
+    public enum ItemTypes
+    {
+        Resource,
+        Structure
+    }
+}

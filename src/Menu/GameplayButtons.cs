@@ -1,0 +1,14 @@
+namespace Menu {
+    public enum GameplayButtons {
+        BagMenu,
+        Interact,
+        CameraThird,
+        CameraFirst,
+        IsometricCamera,
+        Fly,
+        Jump,
+        Catalog,
+        DebugFly,
+        Walk
+    }
+}

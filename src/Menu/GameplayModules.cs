@@ -1,0 +1,8 @@
+namespace Menu {
+    public enum GameplayModules {
+        FurniturePlacing,
+        StructurePlacer,
+        MobInteraction,
+        MobRiding
+    }
+}

@@ -1,0 +1,5 @@
+namespace Menu {
+    // Data a gameplay module is started or refreshed with.
+    public class ModuleStartData {
+    }
+}
