@@ -52,8 +52,8 @@ public static class ItemContent
     }
 
     /// <summary>
-    /// One cube of each collectable on the ground around the point, the first 2 units away (in reach),
-    /// each next one 2 units farther.
+    /// One cube of each collectable on the ground around the point, the first 5 units away (out of
+    /// reach), each next one 2 units farther.
     /// </summary>
     public static List<CollectableInteractable> PlaceCollectables(Vector3 around)
     {

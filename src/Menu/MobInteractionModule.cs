@@ -56,6 +56,11 @@ namespace Menu
             RefreshButtons();
         }
 
+        public override void RefreshModule(ModuleStartData data) {
+            OnDeactivate();
+            OnSetActive(data);
+        }
+
         void RefreshButtons() {
             // Pet shows only for untamed mobs and Follow only for tamed ones. Ride also needs a
             // Rideable that is not mounted, and Chat needs the web chat bot enabled.

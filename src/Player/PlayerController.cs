@@ -16,7 +16,8 @@ public class PlayerController : MonoBehaviour {
         PlayerMovement.MovementModeInformation.GetSimpleType(PlayerMovement.MovementMode.Walking);
     public CameraType currentCameraType = CameraType.ThirdPerson;
 
-    RuntimePlayerState hovered = new RuntimePlayerState();
+    // The state the HUD last showed.
+    RuntimePlayerState shown = new RuntimePlayerState();
 
     void Awake() {
         inputReader = new InputReader();
@@ -29,16 +30,13 @@ public class PlayerController : MonoBehaviour {
         movement.controller = this;
     }
 
-    // Updates the HUD when the hovered module or interactable changes while the gameplay is shown.
+    // Updates the HUD when the hovered module or interactable, the movement or the camera changed
+    // since it was last shown (a module's OnSetActive changes them during a HUD update).
     void Update() {
-        GameplayState gameplay = GameplayState.GetGameplayIfCurrent();
-        if (gameplay == null) {
-            return;
-        }
         RuntimePlayerState state = GetPlayerState();
-        if (!ReferenceEquals(state.activeModule, hovered.activeModule) || !ReferenceEquals(state.activeInteractable, hovered.activeInteractable)) {
-            hovered = state;
-            gameplay.UpdateBasedOnPlayerState(state);
+        if (!ReferenceEquals(state.activeModule, shown.activeModule) || !ReferenceEquals(state.activeInteractable, shown.activeInteractable)
+            || state.moveMode != shown.moveMode || state.cameraType != shown.cameraType) {
+            TryToUpdateGameplay();
         }
     }
 
@@ -70,7 +68,11 @@ public class PlayerController : MonoBehaviour {
     }
 
     public void TryToUpdateGameplay() {
-        GameplayState.GetGameplayIfCurrent()?.UpdateBasedOnPlayerState(GetPlayerState());
+        GameplayState gameplay = GameplayState.GetGameplayIfCurrent();
+        if (gameplay != null) {
+            shown = GetPlayerState();
+            gameplay.UpdateBasedOnPlayerState(shown);
+        }
     }
 
     public void Reinitialize() {

@@ -84,7 +84,8 @@ public class Chunk : MonoBehaviour
         structureGenerator.UpdateStructures(data, lod);
         if (!built || force)
             ApplyRegions();
-        if (built)
+        // A new terrain places the mobs again on it.
+        if (built && !force)
             mobGenerator.UpdateMobs(lod);
         else
             mobGenerator.UpdateMobs(data, lod);
@@ -102,6 +103,7 @@ public class Chunk : MonoBehaviour
             needsToRegenerate = false;
             data = null;
             BuildTerrain();
+            mobGenerator.UpdateMobs(data, currentLodNumber);
         }
     }
 

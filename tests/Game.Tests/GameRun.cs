@@ -17,15 +17,20 @@ namespace Game.Tests
     {
         public static void Start(bool freshData = true)
         {
+            Clear();
+            if (freshData)
+                Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+            new GameObject("Game").AddComponent<GameStart>();
+            Engine.Steps(60);
+        }
+
+        public static void Clear()
+        {
             Engine.Reset();
             // The world prefs and the placing modes keep statics across starts in one process.
             typeof(WorldPlayerPrefs).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             StructurePlacerModule.isActive = false;
             FurniturePlacingModule.isActive = false;
-            if (freshData)
-                Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-            new GameObject("Game").AddComponent<GameStart>();
-            Engine.Steps(60);
         }
 
         /// <summary>Saves as quitting does and starts again on the same data.</summary>
