@@ -24,6 +24,16 @@ namespace Game.Tests
             Engine.Steps(60);
         }
 
+        /// <summary>Starts with the remote settings read from the given model file's JSON.</summary>
+        public static void StartWithModel(string json)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, json);
+            Environment.SetEnvironmentVariable("GAME_MODEL_FILE", file);
+            try { Start(); }
+            finally { Environment.SetEnvironmentVariable("GAME_MODEL_FILE", null); File.Delete(file); }
+        }
+
         public static void Clear()
         {
             Engine.Reset();

@@ -142,11 +142,7 @@ namespace Game.Tests
         [Fact]
         public void FlyingEndsAfterTheFlyingTimeUnlessUnlimited()
         {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, "{\"promo.flyingtime\": 1}");
-            Environment.SetEnvironmentVariable("GAME_MODEL_FILE", file);
-            try { GameRun.Start(); }
-            finally { Environment.SetEnvironmentVariable("GAME_MODEL_FILE", null); }
+            GameRun.StartWithModel("{\"promo.flyingtime\": 1}");
             GameplayState g = GameRun.Gameplay;
             GameRun.Press(GameplayButtons.Fly);
             Engine.Steps(25);

@@ -125,11 +125,7 @@ namespace Game.Tests
         [Fact]
         public void AModelFileSetsGatherRefreshAndFlyingTimes()
         {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, "{\"resources.gather\": 2, \"resources.refresh\": 5, \"promo.flyingtime\": 60}");
-            Environment.SetEnvironmentVariable("GAME_MODEL_FILE", file);
-            try { GameRun.Start(); }
-            finally { Environment.SetEnvironmentVariable("GAME_MODEL_FILE", null); File.Delete(file); }
+            GameRun.StartWithModel("{\"resources.gather\": 2, \"resources.refresh\": 5, \"promo.flyingtime\": 60}");
             CollectableInteractable c = Placed;
             WalkTo(c);
             Assert.Equal(1, Gather(c, 2));

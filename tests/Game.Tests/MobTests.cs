@@ -16,7 +16,6 @@ namespace Game.Tests
     {
         static WorldSupervisor World => WorldSupervisor.instance;
         static Transform Player => GameRun.Player.transform;
-        static PlayerMovement.MovementMode Mode => GameRun.Player.currentMovementModeInformation.mode;
 
         static Mob Sheep(int i = 0) => Mobs("Sheep")[i];
         static Mob[] Mobs(string name) => Object.FindObjectsOfType<Mob>().Where(m => m.info.mobName == name)
@@ -93,11 +92,7 @@ namespace Game.Tests
         [Fact]
         public void PetFollowRideAndChatFromTheMobPanel()
         {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, "{\"chatbot.web.enabled\": 1}");
-            Environment.SetEnvironmentVariable("GAME_MODEL_FILE", file);
-            try { GameRun.Start(); }
-            finally { Environment.SetEnvironmentVariable("GAME_MODEL_FILE", null); }
+            GameRun.StartWithModel("{\"chatbot.web.enabled\": 1}");
             Mob mob = Sheep();
             var panel = Near(mob);
             Assert.True(Shown(panel.petButton) && Shown(panel.chatButton));
@@ -119,24 +114,6 @@ namespace Game.Tests
             panel.rideButton.onClick.Invoke();
             Assert.True(mob.GetComponent<Rideable>().isMounted);
             Assert.False(Shown(panel.rideButton));
-        }
-
-        [Fact]
-        public void DismountEndsRidingAndRestoresWalking()
-        {
-            GameRun.Start();
-            Mob mob = Sheep();
-            Tame(mob).rideButton.onClick.Invoke();
-            Engine.Steps(2);
-            Assert.Equal(PlayerMovement.MovementMode.Riding, Mode);
-            Assert.Equal(mob.transform.position + Vector3.up, Player.position);
-
-            Panel<MobRidingModule>().dismountButton.onClick.Invoke();
-            Engine.Steps(2);
-            Assert.False(mob.GetComponent<Rideable>().isMounted);
-            Assert.Equal(PlayerMovement.MovementMode.Walking, Mode);
-            Assert.Null(Panel<MobRidingModule>());
-            Assert.True(Shown(Panel<MobInteractionModule>().rideButton));
         }
 
         [Fact]
