@@ -59,7 +59,8 @@ namespace Structures
 				Vector2 gridPos = new Vector2(x, y);
 				if (rng.Range(0, 3) == 0) {
 					StructureGroup group = supervisor.GetRandomGroup(biomData[x, y], (SizeClass)rng.Range(0, 3));
-					if (group != null) {
+					// Only when every member falls on this chunk's grid: one off it is never placed.
+					if (group != null && group.positionsFromCenter.TrueForAll(p => Mathf.Min(x + p.x, y + p.y) >= 0 && Mathf.Max(x + p.x, y + p.y) <= dataSize - 1)) {
 						group.AddDataToSpawn(list, gridPos, 1, 0);
 						continue;
 					}

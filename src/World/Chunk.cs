@@ -32,10 +32,16 @@ public class Chunk : MonoBehaviour
     // Heights from noise of the seed and world position; the biome from the height (water, sand
     // by the shore, snow high) and a second noise (grass or forest); then the flattened regions.
     public ChunkData GetOrCreateChunkData() {
-        if (data != null)
-            return data;
+        if (data == null) {
+            data = new ChunkData { points = new float[dto.dataSize, dto.dataSize], colors = new Color[dto.dataSize, dto.dataSize] };
+            FillData();
+        }
+        return data;
+    }
+
+    // Filled in place, so placements still running on this data read the new heights.
+    void FillData() {
         int n = dto.dataSize, seed = WorldSupervisor.instance.seed;
-        data = new ChunkData { points = new float[n, n], colors = new Color[n, n] };
         for (int i = 0; i < n; i++) {
             for (int j = 0; j < n; j++) {
                 Vector3 p = GridVertex(data.points, i, j);
@@ -47,7 +53,6 @@ public class Chunk : MonoBehaviour
             }
         }
         dto.sectorKeeper.Apply(index, data.points);
-        return data;
     }
 
     // worldPos is at y = 0, so an upward ray meets the terrain at its height; trianglePoint is
@@ -78,7 +83,8 @@ public class Chunk : MonoBehaviour
         bool built = terrain != null;
         currentLodNumber = lod;
         if (!built || force) {
-            data = null;
+            if (data != null)
+                FillData();
             BuildTerrain();
         }
         structureGenerator.UpdateStructures(data, lod);
@@ -100,11 +106,20 @@ public class Chunk : MonoBehaviour
     void ApplyRegions() {
         structureGenerator.ApplyStructureData();
         if (needsToRegenerate) {
-            needsToRegenerate = false;
-            data = null;
-            BuildTerrain();
-            mobGenerator.UpdateMobs(data, currentLodNumber);
+            // A region may reach over the edge, so the built neighbours take it up too.
+            foreach (ChunkIndex neighbour in index.neighboursGrid)
+                WorldSupervisor.instance.chunkCreator.TryToGetChunk(neighbour)?.Rebuild();
+            Rebuild();
         }
+    }
+
+    // New data and terrain, with the structures and mobs placed again on it.
+    void Rebuild() {
+        needsToRegenerate = false;
+        FillData();
+        BuildTerrain();
+        structureGenerator.UpdateStructures(data, currentLodNumber);
+        mobGenerator.UpdateMobs(data, currentLodNumber);
     }
 
     void BuildTerrain() {

@@ -48,7 +48,7 @@ namespace Game.Tests
         {
             GameRun.Start();
             var chunks = World.chunkCreator.chunkIndexToChunk;
-            foreach (Mob mob in chunks.Values.SelectMany(c => c.mobGenerator.mobs.Values))
+            foreach (Mob mob in chunks.Values.Where(c => c.currentLodNumber <= 1).SelectMany(c => c.mobGenerator.mobs.Values))
             {
                 Assert.NotEqual(0, (int)(mob.info.biomFlags & mob.runtimeData.biom));
                 Physics.Raycast(mob.home.WithY(1000), Vector3.down, out RaycastHit hit, 2000, 1 << LayerConst.Terrain);

@@ -23,7 +23,7 @@ namespace Game.Tests
             Assert.NotNull(Manager.Get<ItemManager>().playerItems);
             Assert.NotNull(Manager.Get<ModelManager>().resourcesSettings.settings);
             string text = output.ToString();
-            Assert.Equal(9, text.Split('\n').Count(line => line.StartsWith("chunk ") && line.Contains("terrain 121 points")));
+            Assert.Equal(25, text.Split('\n').Count(line => line.StartsWith("chunk ") && line.Contains("terrain 121 points")));
             Assert.Contains("  structure ", text);
             Assert.Contains("  mob ", text);
             Assert.Contains("state: GameplayState", text);

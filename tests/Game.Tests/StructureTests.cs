@@ -1,60 +1,225 @@
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using System.Text;
-using Common.Managers;
+using Common.Behaviours;
 using Common.GameUI;
+using Common.Managers;
+using Equipment;
 using Menu;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
+using Move = PlayerMovement.MovementMode;
 
 namespace Game.Tests
 {
     public class StructureTests
     {
-        static StringBuilder sb = new StringBuilder();
-        static void P(string s) => sb.AppendLine(s);
-        static string C(Color c) => $"({c.r},{c.g},{c.b},{c.a})";
-        static float G(float x, float z) { Physics.Raycast(new Vector3(x, 200, z), Vector3.down, out RaycastHit h, 300, LayerConst.GetFurnitureMask()); return h.point.y; }
-        static void Pick(string name) {
+        static PlayerController Player => GameRun.Player;
+        static object Current => Manager.Get<StateMachineManager>().currentState;
+        static int Count(string item) => Manager.Get<ItemManager>().playerItems.GetCount(item);
+        static Color Tint(Component c) => c.GetComponent<MeshRenderer>().material.GetColor("_TintColor");
+        static IEnumerable<BasicStructure> Owned(string owner) => WorldSupervisor.instance.chunkCreator.chunkIndexToChunk.Values
+            .SelectMany(c => c.structureGenerator.structures.Values).Where(s => s.runtimeData.owner == owner);
+
+        static Transform Ghost => Object.FindObjectOfType<GridMovement>().transform;
+        static Color GhostTint => Tint(Ghost.GetChild(3));
+
+        static T Pick<T>(string name) where T : Component
+        {
             GameRun.Press(GameplayButtons.Catalog);
-            var c = (CatalogState)Manager.Get<StateMachineManager>().currentState;
-            c.itemButtons[c.shownItems.FindIndex(s => s.structName == name)].onClick.Invoke();
+            CatalogState catalog = (CatalogState)Current;
+            catalog.itemButtons[catalog.shownItems.FindIndex(s => s.structName == name)].onClick.Invoke();
             Engine.Step();
+            return Object.FindObjectOfType<T>();
         }
+
+        // Picks the group and moves its ghost right for the given frames.
+        static StructurePlacerModule PickCamp(int right)
+        {
+            var module = Pick<StructurePlacerModule>("Camp");
+            Player.inputReader.move = Vector2.right;
+            Engine.Steps(right);
+            Player.inputReader.move = Vector2.zero;
+            Engine.Step();
+            return module;
+        }
+
         [Fact]
-        public void Explore2()
+        public void FurnitureTurnsIsBlockedByOverlapAndApplyAddsItToTheChunkForGood()
         {
             GameRun.Start();
-            var w = WorldSupervisor.instance;
-            var pl = GameRun.Player;
-            pl.transform.position = new Vector3(19, 7, 10);
-            Engine.Steps(5);
-            Pick("Camp");
-            var grid = Object.FindObjectOfType<GridMovement>();
-            var sm = Object.FindObjectOfType<StructurePlacerModule>();
-            pl.inputReader.move = new Vector2(1, 0);
-            Engine.Steps(6);
-            pl.inputReader.move = Vector2.zero;
-            P("cube " + grid.transform.position + " chunks " + w.chunkCreator.chunkIndexToChunk.Count);
-            try { sm.apply.onClick.Invoke(); P("ok"); } catch (System.Exception e) { P("EXC " + e.GetType() + " " + e.StackTrace); }
-            P("active " + StructurePlacerModule.isActive + " state " + Manager.Get<StateMachineManager>().currentState);
-            // lod
-            GameRun.Start();
-            pl = GameRun.Player;
-            var ch0 = w.chunkCreator.TryToGetChunk(new ChunkIndex(0,0,0));
-            w = WorldSupervisor.instance;
-            ch0 = w.chunkCreator.TryToGetChunk(new ChunkIndex(0,0,0));
-            pl.transform.position += new Vector3(80, 0, 0);
-            Engine.Step();
-            P("lod " + ch0.currentLodNumber + " active " + string.Join(",", ch0.structureGenerator.structures.Values.Select(s => s.gameObject.activeSelf)));
-            Engine.Steps(3);
-            P("lod " + ch0.currentLodNumber + " active " + string.Join(",", ch0.structureGenerator.structures.Values.Select(s => s.gameObject.activeSelf)));
-            pl.transform.position -= new Vector3(80, 0, 0);
-            Engine.Step();
-            P("lod " + ch0.currentLodNumber + " active " + string.Join(",", ch0.structureGenerator.structures.Values.Select(s => s.gameObject.activeSelf)));
+            var module = Pick<FurniturePlacingModule>("Crate");
+            Transform preview = Player.GetComponentInChildren<BasicStructure>().transform;
+            module.rotateClockwise.pressed = true;
             Engine.Steps(10);
-            P("lod " + ch0.currentLodNumber + " active " + string.Join(",", ch0.structureGenerator.structures.Values.Select(s => s.gameObject.activeSelf)));
-            File.WriteAllText("/tmp/st/explore.txt", sb.ToString());
+            module.rotateClockwise.pressed = false;
+            Assert.Equal(0, preview.localPosition.x);
+            Assert.InRange(preview.localPosition.z, 1, 2);
+
+            GameObject blocker = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            blocker.transform.position = preview.position + Vector3.up;
+            Engine.Steps(3);
+            var box = preview.GetComponentInChildren<TriggerIndicator>();
+            Assert.Equal(module.disabledColor, Tint(box));
+            module.apply.onClick.Invoke();
+            Assert.True(FurniturePlacingModule.isActive);
+            Object.Destroy(blocker);
+            Engine.Steps(3);
+            Assert.Equal(module.allowedColor, Tint(box));
+            Vector3 at = preview.position;
+            module.apply.onClick.Invoke();
+            Assert.False(module.gameObject.activeSelf);
+            Assert.Equal(0, Count("Crate"));
+            bool Placed() => WorldSupervisor.instance.chunkCreator.TryToGetChunk(ChunkIndex.GetFromPosition(at, 20)).structureGenerator.structures.Values.Any(s =>
+                s.runtimeData.prefabID == "Crate" && s.runtimeData.shouldSave && Vector3.Distance(at, s.transform.position) < 0.01f && Mathf.Abs(s.transform.eulerAngles.y - 10) < 0.01f);
+            Assert.True(Placed());
+            GameRun.Reload();
+            Assert.True(Placed());
+        }
+
+        [Fact]
+        public void GroupGhostMovesWithinItsLimitAndApplyWritesTheGroupOnFlatGround()
+        {
+            GameRun.Start();
+            float x = Player.transform.position.x;
+            var module = PickCamp(3);
+            Transform ghost = Ghost;
+            Assert.Equal(x + 3, ghost.position.x);
+            Player.inputReader.move = Vector2.right;
+            module.rotateCounterClockwise.pressed = true;
+            Engine.Steps(90);
+            Assert.Equal(x + 5, ghost.position.x);
+            Assert.Equal(270, ghost.eulerAngles.y, 0.01f);
+            Player.inputReader.move = Vector2.zero;
+            module.rotateCounterClockwise.pressed = false;
+            Assert.Equal(module.allowedColor, GhostTint);
+
+            var planned = Enumerable.Range(0, 3).Select(i => ghost.GetChild(i).position.WithY(0)).ToList();
+            module.apply.onClick.Invoke();
+            Engine.Steps(60);
+            Assert.False(StructurePlacerModule.isActive);
+            Assert.Equal(CameraType.ThirdPerson, Player.currentCameraType);
+            Assert.Equal(0, Count("Camp"));
+            Assert.True(Vector3.Distance(planned[0], Player.transform.position.WithY(0)) > 5);
+            var placed = Owned("Player").ToList();
+            Assert.Equal(3, placed.Count);
+            for (int i = 0; i < 3; i++) {
+                Assert.Contains(placed, s => s.runtimeData.prefabID == (i == 0 ? "Hut" : "Crate") && Vector3.Distance(planned[i], s.transform.position.WithY(0)) < 0.01f);
+                Physics.Raycast(placed[i].transform.position.WithY(200), Vector3.down, out RaycastHit hit, 300, LayerConst.GetFurnitureMask());
+                Assert.Equal(hit.point.y, placed[i].transform.position.y, 0.01f);
+            }
+        }
+
+        [Fact]
+        public void GroupApplyIsBlockedOnBadGroundAndAsksBeforeReplacingPlayerStructures()
+        {
+            GameRun.Start();
+            DeveloperModeBehaviour.get.Activate();
+            PickCamp(5).apply.onClick.Invoke();
+            Engine.Steps(5);
+            var first = Owned("Player").ToList();
+            var module = PickCamp(5);
+            Assert.Equal(module.collidingColor, GhostTint);
+
+            GameObject pillar = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            pillar.layer = LayerConst.Terrain;
+            pillar.transform.localScale = new Vector3(0.4f, 12, 0.4f);
+            pillar.transform.position = Ghost.position + Vector3.up * 4;
+            Ghost.position += Vector3.up * 11; // on the pillar, its corners far above the ground
+            Engine.Steps(2);
+            Assert.Equal(module.disabledColor, GhostTint);
+            module.apply.onClick.Invoke();
+            Assert.Same(GameRun.Gameplay, Current);
+            Object.Destroy(pillar);
+            Engine.Steps(5);
+
+            module.apply.onClick.Invoke();
+            ((GenericPopupState)Current).cancelButton.onClick.Invoke();
+            Assert.Same(GameRun.Gameplay, Current);
+            Assert.True(StructurePlacerModule.isActive);
+            Assert.Equal(first, Owned("Player"));
+            Assert.Equal(15, Count("Camp"));
+
+            module.apply.onClick.Invoke();
+            ((GenericPopupState)Current).confirmButton.onClick.Invoke();
+            Engine.Steps(2);
+            Assert.False(StructurePlacerModule.isActive);
+            Assert.Equal(14, Count("Camp"));
+            Assert.Equal(3, Owned("Player").Count());
+            Assert.Empty(Owned("Player").Intersect(first));
+        }
+
+        [Fact]
+        public void CatalogListsByCategoryPicksTheModeAndCancelRestoresTheSavedModes()
+        {
+            GameRun.Start();
+            GameRun.Press(GameplayButtons.Fly);
+            PlayerMode mode = Player.currentPlayerMode;
+            GameRun.Press(GameplayButtons.Catalog);
+            CatalogState catalog = (CatalogState)Current;
+            var content = Manager.Get<CatalogManager>().GetCatalogContent();
+            Assert.Equal(content.Keys, catalog.shownCategories);
+            Assert.Equal(content.Values.SelectMany(l => l), catalog.shownItems);
+            catalog.closeButton.onClick.Invoke();
+
+            var furniture = Pick<FurniturePlacingModule>("Crate");
+            Assert.False(StructurePlacerModule.isActive);
+            furniture.cancel.onClick.Invoke();
+            Assert.Equal(Move.Flying, Player.currentMovementModeInformation.mode);
+            Assert.Same(mode, Player.currentPlayerMode);
+
+            var module = Pick<StructurePlacerModule>("Camp");
+            Assert.False(FurniturePlacingModule.isActive || Player.movement.enabled);
+            module.cancel.onClick.Invoke();
+            Assert.Equal(Move.Flying, Player.currentMovementModeInformation.mode);
+            Assert.Equal(CameraType.ThirdPerson, Player.currentCameraType);
+            Assert.Same(mode, Player.currentPlayerMode);
+            Assert.True(Player.movement.enabled);
+            Assert.Equal(2, Count("Crate") + Count("Camp")); // nothing spent
+        }
+
+        [Fact]
+        public void ChunkStructuresFollowTheBiomeAndStandOnTheTerrainByDetail()
+        {
+            GameRun.Start();
+            WorldSupervisor world = WorldSupervisor.instance;
+            StructureGroup camp = world.structureSupervisor.possibleGroups[0];
+            int groups = 0;
+            void Check(bool placed) {
+                foreach (Chunk chunk in world.chunkCreator.chunkIndexToChunk.Values) {
+                    ChunkData data = chunk.GetOrCreateChunkData();
+                    var list = world.chunkCreator.dto.structureProvider.GetOrCreateStructuresForData(chunk.index, data.colors, 11);
+                    for (int i = 0; i < list.Count; i++) {
+                        StructureInstanceData d = list[i];
+                        int x = (int)d.placePosition.x, y = (int)d.placePosition.y;
+                        Assert.True(Mathf.Min(x, y) >= 0 && Mathf.Max(x, y) <= 10, d.prefabID + " off the grid");
+                        var at = WorldGenerator.PixelColorsProvider.ColorToPixelType(data.colors[x, y]);
+                        if (d.biom != camp.allowedBioms) {
+                            Assert.Equal(at, d.biom);
+                            Assert.NotEqual(0, (int)(d.ProvideInfo().biomFlags & at));
+                        } else if (d.prefabID == "Hut") {
+                            groups++;
+                            Assert.NotEqual(0, (int)(camp.allowedBioms & at));
+                            for (int k = 1; k < 3; k++)
+                                Assert.Equal(d.placePosition + camp.positionsFromCenter[k], list[i + k].placePosition);
+                        }
+                        if (placed)
+                            Assert.Equal(data.points[x, y], chunk.structureGenerator.structures[d.GetHashCode()].transform.position.y, 0.01f);
+                    }
+                }
+            }
+            Check(true);
+            Assert.True(groups > 0);
+
+            // Far off, more chunks are made and the first ones' structures hidden, then shown again.
+            var home = world.chunkCreator.TryToGetChunk(new ChunkIndex(0, 0, 0)).structureGenerator.structures.Values;
+            Player.transform.position += new Vector3(80, 0, 0);
+            Engine.Steps(30);
+            Assert.All(home, s => Assert.False(s.gameObject.activeSelf));
+            Player.transform.position -= new Vector3(80, 0, 0);
+            Engine.Steps(10);
+            Assert.All(home, s => Assert.True(s.gameObject.activeSelf));
+            Check(false);
         }
     }
 }

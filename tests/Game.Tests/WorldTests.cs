@@ -14,7 +14,7 @@ namespace Game.Tests
             ChunkCreator creator = world.chunkCreator;
             int size = world.worldConfig.sizeOfChunk, mask = LayerConst.GetFurnitureMask(), huts = 0;
             ChunkIndex center = ChunkIndex.GetFromPosition(world.GetPlayerPosition(), size);
-            Assert.Equal(9, creator.chunkIndexToChunk.Count);
+            Assert.Equal(25, creator.chunkIndexToChunk.Count);
             foreach (ChunkIndex index in center.neighboursGrid.Append(center)) {
                 Chunk chunk = creator.TryToGetChunk(index);
                 ChunkData data = chunk.GetOrCreateChunkData();
