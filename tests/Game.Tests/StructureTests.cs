@@ -81,6 +81,9 @@ namespace Game.Tests
         public void GroupGhostMovesWithinItsLimitAndApplyWritesTheGroupOnFlatGround()
         {
             GameRun.Start();
+            // Near the chunk's edge, so the group lands in the next chunk and its far neighbours are rebuilt.
+            Player.transform.position += new Vector3(7, 0, 0);
+            Engine.Steps(5);
             float x = Player.transform.position.x;
             var module = PickCamp(3);
             Transform ghost = Ghost;
