@@ -47,7 +47,7 @@ namespace Common.Behaviours
 
 namespace Common.BehaviourTrees
 {
-    public enum NodeStatus { Running, Success, Failure }
+    public enum NodeStatus { Running, Success }
 
     public abstract class Node
     {
@@ -69,8 +69,7 @@ namespace Common.BehaviourTrees
         }
     }
 
-    // Runs its children one after another, forever: a success moves to the next child, a failure
-    // starts again from the first.
+    // Runs its children one after another, forever: a success moves to the next child.
     public class LoopNode : Node
     {
         readonly List<Node> children = new List<Node>();
@@ -85,8 +84,6 @@ namespace Common.BehaviourTrees
             NodeStatus status = children[current].Tick();
             if (status == NodeStatus.Success)
                 current = (current + 1) % children.Count;
-            else if (status == NodeStatus.Failure)
-                current = 0;
             return NodeStatus.Running;
         }
     }

@@ -47,7 +47,6 @@ namespace Common.Managers
         {
             BaseState top = currentState;
             stack.RemoveAt(stack.Count - 1);
-            top.EndState();
             Destroy(top.gameObject);
             currentState?.UnfreezeState();
         }
@@ -62,8 +61,6 @@ namespace Common.Managers
 
     public class TranslationsManager : Manager
     {
-        public Dictionary<string, string> texts = new Dictionary<string, string>();
-
-        public string GetText(string key, string defaultText) => texts.TryGetValue(key, out string text) ? text : defaultText;
+        public string GetText(string key, string defaultText) => defaultText;
     }
 }

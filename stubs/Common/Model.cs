@@ -25,9 +25,9 @@ namespace Common.Model
 
         public float GetFloat(string key, float defaultValue = 0) => floats.TryGetValue(key, out float v) ? v : defaultValue;
         public void SetFloat(string key, float value) { floats[key] = value; }
-        public int GetInt(string key, int defaultValue = 0) => ints.TryGetValue(key, out int v) ? v : defaultValue;
+        public int GetInt(string key) => ints.TryGetValue(key, out int v) ? v : 0;
         public void SetInt(string key, int value) { ints[key] = value; }
-        public string GetString(string key, string defaultValue = null) => strings.TryGetValue(key, out string v) ? v : defaultValue;
+        public string GetString(string key) => strings.TryGetValue(key, out string v) ? v : null;
         public void SetString(string key, string value) { strings[key] = value; }
         public bool HasString(string key) => strings.ContainsKey(key);
 

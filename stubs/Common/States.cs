@@ -16,8 +16,6 @@ namespace Common.Managers.States
         public virtual void FreezeState() { }
         public virtual void UnfreezeState() { }
         public virtual void UpdateState() { }
-        // Called by PopState before the object is destroyed.
-        public virtual void EndState() { }
     }
 
     // Covers everything below it for its time, then pops itself.
@@ -25,12 +23,10 @@ namespace Common.Managers.States
     {
         public class WaitStartParameter : StartParameter
         {
-            public bool showBlack; public Color color; public float time;
+            public float time;
 
             public WaitStartParameter(bool showBlack, Color color, float time)
             {
-                this.showBlack = showBlack;
-                this.color = color;
                 this.time = time;
             }
         }

@@ -18,8 +18,6 @@ public class Object
     // A destroyed object equals null, like Unity.
     public static bool operator ==(Object a, Object b) => a is null ? b is null || b.destroyed : b is null ? a.destroyed : ReferenceEquals(a, b);
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => o != null;
-    public override string ToString() => name + " (" + GetType().Name + ")";
 
     internal static object New(Type t) =>
         t.GetConstructor(All & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
@@ -103,7 +101,6 @@ public class MonoBehaviour : Behaviour
 
 public class YieldInstruction { }
 public sealed class WaitForEndOfFrame : YieldInstruction { }
-public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 
 public sealed class Coroutine : YieldInstruction
 {
@@ -112,35 +109,31 @@ public sealed class Coroutine : YieldInstruction
     internal int frame;
     internal bool done;
     Coroutine waitFor;
-    float until = float.MinValue;
 
     // Runs to the next yield; false once finished. Nested IEnumerators run as sub-coroutines.
     internal bool Run()
     {
-        if (waitFor is { done: false } || Time.time < until) return true;
+        if (waitFor is { done: false }) return true;
         while (stack.Count > 0)
         {
             var top = stack.Peek();
             if (!top.MoveNext()) { stack.Pop(); continue; }
             if (top.Current is IEnumerator sub) { stack.Push(sub); continue; }
             waitFor = top.Current as Coroutine;
-            if (top.Current is WaitForSeconds w) until = Time.time + w.seconds;
             return true;
         }
         return !(done = true);
     }
 }
 
-public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+public enum PrimitiveType { Cube }
 
 public sealed class GameObject : Object
 {
     internal List<Component> comps = new();
     internal bool hold, active = true;
     public int layer;
-    public string tag = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name, params Type[] components)
     {
         this.name = name;
@@ -233,20 +226,16 @@ public class Transform : Component
     internal Quaternion lr = Quaternion.identity;
 
     public Vector3 localPosition { get => lp; set => lp = value; }
-    public Quaternion localRotation { get => lr; set => lr = value; }
     public Vector3 localScale { get => ls; set => ls = value; }
     public Vector3 position { get => _parent == null ? lp : _parent.TransformPoint(lp); set => lp = _parent == null ? value : _parent.InverseTransformPoint(value); }
     public Quaternion rotation { get => _parent == null ? lr : _parent.rotation * lr; set => lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
     public Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-    public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
     public Vector3 forward => rotation * Vector3.forward;
     public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
     public Transform parent { get => _parent; set => SetParent(value); }
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
-    public Transform Find(string n) => children.FirstOrDefault(c => c.go.name == n);
 
     public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays)
@@ -265,11 +254,8 @@ public class Transform : Component
         var l = Quaternion.Inverse(lr) * ((_parent == null ? p : _parent.InverseTransformPoint(p)) - lp);
         return new(l.x / ls.x, l.y / ls.y, l.z / ls.z);
     }
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
     public void Rotate(float x, float y, float z) => lr *= Quaternion.Euler(x, y, z);
     public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
-    public void Translate(Vector3 v) => position += TransformDirection(v);
-    public int GetSiblingIndex() => _parent?.children.IndexOf(this) ?? 0;
     public void SetAsLastSibling() { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Add(this); }
     public void SetAsFirstSibling() { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(0, this); }
 }
@@ -279,8 +265,6 @@ public sealed class RectTransform : Transform { public Vector2 anchorMin, anchor
 public static class Time
 {
     public static float deltaTime { get; internal set; }
-    public static float unscaledDeltaTime { get; internal set; }
-    public static float time { get; internal set; }
     public static int frameCount { get; internal set; }
     public static float timeScale { get; set; } = 1;
 }
@@ -288,8 +272,6 @@ public static class Time
 public interface ISerializationCallbackReceiver { void OnBeforeSerialize(); void OnAfterDeserialize(); }
 public sealed class SerializeField : Attribute { }
 public sealed class HideInInspector : Attribute { }
-public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -362,7 +344,7 @@ public static class Engine
 
     static GameObject Clone(GameObject s, Dictionary<object, object> map, List<(Component, Component)> pairs)
     {
-        var g = new GameObject(s.name) { hold = true, layer = s.layer, tag = s.tag, active = s.active };
+        var g = new GameObject(s.name) { hold = true, layer = s.layer, active = s.active };
         var st = s.transform;
         var gt = st is RectTransform ? g.AddComponent<RectTransform>() : g.transform;
         (gt.lp, gt.lr, gt.ls, map[s]) = (st.lp, st.lr, st.ls, g);
@@ -410,8 +392,7 @@ public static class Engine
     {
         objects.RemoveAll(g => g.destroyed);
         int frame = ++Time.frameCount;
-        Time.unscaledDeltaTime = deltaTime;
-        Time.time += Time.deltaTime = deltaTime * Time.timeScale;
+        Time.deltaTime = deltaTime * Time.timeScale;
         var list = Active().SelectMany(g => g.comps.OfType<MonoBehaviour>()).Where(c => c.awoke && c.addedFrame < frame).ToList();
         bool Runs(MonoBehaviour c) => !c.destroyed && c.enabled && c.go.Live && c.go.activeInHierarchy;
         foreach (var c in list)
@@ -441,7 +422,7 @@ public static class Engine
         routines.Clear();
         PlayerPrefs.DeleteAll();
         Time.timeScale = 1;
-        Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.frameCount = 0;
+        Time.deltaTime = Time.frameCount = 0;
     }
 
     public static List<GameObject> SceneRoots() => objects.Where(g => g.transform._parent == null && g.Live).ToList();

@@ -27,14 +27,10 @@ public class MeshCollider : Collider
 
 public static class Physics
 {
-    public const int DefaultRaycastLayers = ~4, AllLayers = -1;
-
     static IEnumerable<Collider> Colliders(int mask) =>
         Engine.Active().Where(g => (mask & 1 << g.layer) != 0).SelectMany(g => g.comps.OfType<Collider>()).Where(c => c.enabled).ToList();
 
-    public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) =>
-        Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-    public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
+    public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
     {
         hitInfo = default;
         var dir = direction.normalized;
@@ -46,32 +42,32 @@ public static class Physics
             var t = c.transform;
             var o = t.InverseTransformPoint(origin);
             var d = t.InverseTransformPoint(origin + dir) - o;
-            float dist; Vector3 n;
-            if (c is BoxCollider b) { if (!Slab(o, d, b.center - b.size * 0.5f, b.center + b.size * 0.5f, false, out dist, out n)) continue; }
+            float dist;
+            if (c is BoxCollider b) { if (!Slab(o, d, b.center - b.size * 0.5f, b.center + b.size * 0.5f, false, out dist)) continue; }
             else if (c is MeshCollider m && m.sharedMesh != null)
             {
                 var mb = m.sharedMesh.bounds;
-                if (!Slab(o, d, mb.min, mb.max, true, out _, out _) || !Triangles(m.sharedMesh, o, d, out dist, out n)) continue;
+                if (!Slab(o, d, mb.min, mb.max, true, out _) || !Triangles(m.sharedMesh, o, d, out dist)) continue;
             }
             else continue;
             if (dist > best) continue;
             best = dist;
             any = true;
-            hitInfo = new RaycastHit { point = origin + dir * dist, distance = dist, collider = c, normal = t.TransformDirection(n).normalized };
+            hitInfo = new RaycastHit { point = origin + dir * dist, distance = dist, collider = c };
         }
         return any;
     }
 
-    static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, bool inside, out float t, out Vector3 n)
+    static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, bool inside, out float t)
     {
         float t0 = float.NegativeInfinity, t1 = float.PositiveInfinity;
-        n = default; t = 0;
+        t = 0;
         for (int i = 0; i < 3; i++)
         {
             if (Math.Abs(d[i]) < 1e-12f) { if (o[i] < min[i] || o[i] > max[i]) return false; continue; }
             float a = (min[i] - o[i]) / d[i], b = (max[i] - o[i]) / d[i];
             if (a > b) (a, b) = (b, a);
-            if (a > t0) { t0 = a; n = Vector3.zero; n[i] = -Math.Sign(d[i]); }
+            if (a > t0) t0 = a;
             if (b < t1) t1 = b;
             if (t0 > t1) return false;
         }
@@ -79,10 +75,10 @@ public static class Physics
         return t1 >= 0 && (inside || t0 >= 0);
     }
 
-    static bool Triangles(Mesh mesh, Vector3 o, Vector3 d, out float t, out Vector3 n)
+    static bool Triangles(Mesh mesh, Vector3 o, Vector3 d, out float t)
     {
         var v = mesh.vertices; var tr = mesh.triangles;
-        t = float.MaxValue; n = default;
+        t = float.MaxValue;
         for (int i = 0; i + 2 < tr.Length; i += 3)
         {
             Vector3 a = v[tr[i]], e1 = v[tr[i + 1]] - a, e2 = v[tr[i + 2]] - a, p = Vector3.Cross(d, e2);
@@ -96,13 +92,12 @@ public static class Physics
             float w = Vector3.Dot(d, q) * inv;
             if (w < 0 || u + w > 1) continue;
             float k = Vector3.Dot(e2, q) * inv;
-            if (k >= 0 && k < t) { t = k; n = Vector3.Cross(e1, e2); }
+            if (k >= 0 && k < t) t = k;
         }
-        if (Vector3.Dot(n, d) > 0) n = -n;
         return t < float.MaxValue;
     }
 
-    public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers)
+    public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
     {
         var q = new Bounds(center, Vector3.zero);
         for (int i = 0; i < 8; i++)
@@ -110,7 +105,7 @@ public static class Physics
         return Colliders(layerMask).Where(c => c is BoxCollider && c.bounds.Intersects(q)).ToArray();
     }
 
-    public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers) =>
+    public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
         Colliders(layerMask).Where(c =>
         {
             var b = c.bounds;

@@ -82,25 +82,18 @@ public class Material : Object
     public void SetColor(string name, Color value) => colors[name] = value;
     public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     public void SetFloat(string name, float value) => floats[name] = value;
-    public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0;
 }
 
-public class Texture : Object
-{
-    public int width, height;
-}
+public class Texture : Object { }
 
 public class Texture2D : Texture
 {
-    public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    public Texture2D(int width, int height) { }
 }
 
 public class Sprite : Object
 {
-    public Texture2D texture;
-    public Rect rect;
-    public Vector2 pivot;
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
 }
 
 public class Camera : Behaviour

@@ -15,16 +15,10 @@ public static class PlayerPrefs
 {
     static readonly Dictionary<string, object> values = new Dictionary<string, object>();
     public static void SetString(string key, string value) => values[key] = value;
-    public static void SetInt(string key, int value) => values[key] = value;
-    public static void SetFloat(string key, float value) => values[key] = value;
     public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-    public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-    public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
     static T Get<T>(string key, T d) => values.TryGetValue(key, out var v) && v is T t ? t : d;
     public static bool HasKey(string key) => values.ContainsKey(key);
-    public static void DeleteKey(string key) => values.Remove(key);
     public static void DeleteAll() => values.Clear();
-    public static void Save() { }
 }
 
 public static class Application
@@ -100,13 +94,11 @@ public static class JsonUtility
     public static string ToJson(object obj, bool prettyPrint) =>
         obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
     public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-    public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 }
 
 public static class Debug
 {
     public static void Log(object message) => Console.WriteLine(message);
-    public static void LogWarning(object message) => Console.WriteLine(message);
     public static void LogError(object message) => Console.Error.WriteLine(message);
     public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
     public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
