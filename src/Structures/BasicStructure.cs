@@ -17,11 +17,8 @@ public class BasicStructure : MonoBehaviour
 	/// </summary>
 	public Bounds bounds {
 		get {
-			Renderer[] renderers = GetComponentsInChildren<Renderer>();
-			Bounds result = renderers[0].bounds;
-			foreach (Renderer rend in renderers) {
-				result.Encapsulate(rend.bounds);
-			}
+			Bounds result = Common.Utils.RenderersBounds.MaximumBounds(gameObject);
+			result.center += transform.position;
 			return result;
 		}
 	}
