@@ -358,6 +358,7 @@ namespace Menu {
             // The region is registered with the sector keeper before the structures are added to
             // the chunk.
             WorldSupervisor.instance.sectorKeeper.UseAffectedRegion(chunkIndex, region);
+            WorldSupervisor.instance.sectorKeeper.Save();
             chunk.structureGenerator.AddStructure(region, UpdateAndReturnBounds(), true,elements.ToArray());
             foreach(StructureInstanceData instance in elements) {
                 chunk.structureGenerator.ForcePlaceStructure(instance);

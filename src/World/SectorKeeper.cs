@@ -1,9 +1,24 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
-// Keeps the flattened regions of each chunk, in that chunk's grid coordinates.
+// Keeps the flattened regions of each chunk, in that chunk's grid coordinates, and their file in
+// the world's folder.
 public class SectorKeeper
 {
+    [Serializable]
+    public class SavedRegion {
+        public int x, y, z;
+        public Rect region;
+        public float posY;
+    }
+
+    [Serializable]
+    public class SavedRegionList {
+        public List<SavedRegion> items = new List<SavedRegion>();
+    }
+
     private Dictionary<ChunkIndex, List<AffectedRegion>> regions = new Dictionary<ChunkIndex, List<AffectedRegion>>();
 
     // Records a copy of the region; false when the same rect at the same height was already known.
@@ -37,5 +52,22 @@ public class SectorKeeper
                             points[i, j] = region.posY;
             }
         }
+    }
+
+    string FilePath => $"{WorldSupervisor.directory}/Regions.json";
+
+    public void Save() {
+        SavedRegionList list = new SavedRegionList();
+        foreach (KeyValuePair<ChunkIndex, List<AffectedRegion>> kvp in regions)
+            foreach (AffectedRegion region in kvp.Value)
+                list.items.Add(new SavedRegion { x = kvp.Key.x, y = kvp.Key.y, z = kvp.Key.z, region = region.region, posY = region.posY });
+        File.WriteAllText(FilePath, JsonUtility.ToJson(list));
+    }
+
+    public void Load() {
+        if (!File.Exists(FilePath))
+            return;
+        foreach (SavedRegion saved in JsonUtility.FromJson<SavedRegionList>(File.ReadAllText(FilePath)).items)
+            UseAffectedRegion(new ChunkIndex(saved.x, saved.y, saved.z), new AffectedRegion(null, saved.region) { posY = saved.posY });
     }
 }

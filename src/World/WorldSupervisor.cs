@@ -28,6 +28,7 @@ public class WorldSupervisor : MonoBehaviour
         mobSupervisor.Init();
         structureSupervisor.Init();
         sectorKeeper = new SectorKeeper();
+        sectorKeeper.Load();
         mobDataKeeper = new Mobs.MobDataKeeper();
         Mobs.ChunkMobDataProvider mobProvider = new Mobs.ChunkMobDataProvider();
         mobProvider.Init(mobDataKeeper, mobSupervisor);

@@ -106,11 +106,20 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(planned[0], Player.transform.position.WithY(0)) > 5);
             var placed = Owned("Player").ToList();
             Assert.Equal(3, placed.Count);
+            void OnGround(Vector3 at) {
+                Physics.Raycast(at.WithY(200), Vector3.down, out RaycastHit hit, 300, LayerConst.GetFurnitureMask());
+                Assert.Equal(hit.point.y, at.y, 0.01f);
+            }
             for (int i = 0; i < 3; i++) {
                 Assert.Contains(placed, s => s.runtimeData.prefabID == (i == 0 ? "Hut" : "Crate") && Vector3.Distance(planned[i], s.transform.position.WithY(0)) < 0.01f);
-                Physics.Raycast(placed[i].transform.position.WithY(200), Vector3.down, out RaycastHit hit, 300, LayerConst.GetFurnitureMask());
-                Assert.Equal(hit.point.y, placed[i].transform.position.y, 0.01f);
+                OnGround(placed[i].transform.position);
             }
+
+            // After a restart the group stands where it was placed, on the ground flattened for it.
+            var positions = placed.Select(s => s.transform.position).OrderBy(p => p.z).ToList();
+            GameRun.Reload();
+            Assert.Equal(positions, Owned("Player").Select(s => s.transform.position).OrderBy(p => p.z), (a, b) => Vector3.Distance(a, b) < 0.001f);
+            positions.ForEach(OnGround);
         }
 
         [Fact]
