@@ -18,6 +18,10 @@ public class STPetModule : STMobModule
     public override GameObject Spawn(Settings settings)
     {
         GameObject go = base.Spawn(settings);
+        if (go == null)
+        {
+            return null;
+        }
         // Pets saved without a level start at 1.
         go.GetComponent<Pettable>().petLevel = settings.GetFloat(PET_LEVEL_KEY, 1f);
         SaveTransform saveTransform = go.AddComponent<SaveTransform>();

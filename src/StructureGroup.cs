@@ -31,10 +31,10 @@ public class StructureGroup : BaseStructure {
 		int i = 0;
 		foreach (StructureInfo info in structuresUsed) {
 			Vector3 rotPositionFromCenter =  Quaternion.AngleAxis(yRot, Vector3.up) * new Vector3(positionsFromCenter[i].x, 0, positionsFromCenter[i].y);
-			// The rotated offset above is not used; positions are shifted and scaled unrotated,
-			// e.g. position (10,4) plus offset (2,0) at resize 2 gives (24,8).
-			Vector2 actualPosition = (structurePosition + positionsFromCenter[i]) * resize;
-			list.Add(new StructureInstanceData(info.structName, actualPosition, Vector3.zero, yRotations[i], allowedBioms, scales[i], false));
+			// Only the offset is turned and scaled, e.g. position (10,4) plus offset (2,0) at resize
+			// 2 and yRot 0 gives (14,4).
+			Vector2 actualPosition = structurePosition + new Vector2(rotPositionFromCenter.x, rotPositionFromCenter.z) * resize;
+			list.Add(new StructureInstanceData(info.structName, actualPosition, Vector3.zero, yRotations[i] + yRot, allowedBioms, scales[i], false));
 			i++;
 		}
 	}

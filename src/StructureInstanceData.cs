@@ -69,6 +69,8 @@ public class StructureInstanceData : ISerializationCallbackReceiver
 	{
 		if (yPosition.HasValue) {
             savedYPosition = yPosition.Value;
+        } else {
+            savedYPosition = float.MinValue;
         }
 	}
 

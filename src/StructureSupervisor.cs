@@ -93,7 +93,9 @@ public class StructureSupervisor : MonoBehaviour
 
     void InitGroups() {
         foreach (StructureGroup groupObj in possibleGroups) {
-            groupObj.Init();
+            if (groupObj != null) {
+                groupObj.Init();
+            }
         }
     }
 

@@ -22,7 +22,7 @@ public class YPositionKeeper : MonoBehaviour
     }
 
     void PerformRaycasts(out float highest, out bool hittedAll ) {
-        highest = 0;
+        highest = float.MinValue;
         hittedAll = true;
         // Reset each pass so the distance reflects only this frame's hits.
         lowestValue = float.MinValue;
@@ -35,7 +35,8 @@ public class YPositionKeeper : MonoBehaviour
                 {
                     if (hit.point.y > highest) {
                         highest = hit.point.y;
-                    } else if (hit.distance > lowestValue){
+                    }
+                    if (hit.distance > lowestValue){
                         lowestValue = hit.distance;
                     }
                 } else {

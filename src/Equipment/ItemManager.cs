@@ -55,7 +55,7 @@ namespace Equipment
         {
             // Recording the collection first starts its regrow timer.
             collectableKeeper.OnCollection(source);
-            playerItems.AddItem(new ItemEntry(item, 1));            
+            playerItems.AddItem(new ItemEntry(item, count));            
         }
 
         public void GetStuff()

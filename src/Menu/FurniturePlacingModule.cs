@@ -221,7 +221,7 @@ namespace Menu {
             if (prefabInstance != null) {
                 // _TintColor is the colour property of the additive particle shader assigned in
                 // SpawnPrefab.
-                box.GetComponent<MeshRenderer>().material.SetColor("_TintColor", placingAllowed ? allowedColor : disabledColor);
+                box.GetComponent<MeshRenderer>().material.SetColor("_TintColor", placing ? allowedColor : disabledColor);
             }
             placingAllowed = placing;
         }
@@ -287,16 +287,16 @@ namespace Menu {
             ChunkIndex currentChunk = ChunkIndex.GetFromPosition(prefabInstance.transform.position, regionSize);
 
             //Max size of item on x or z
-            float maxScaleSize = Mathf.Max(prefabInstance.transform.localScale.x, prefabInstance.transform.localScale.z);
+            float maxScaleSize = Mathf.Max(instanceBounds.size.x, instanceBounds.size.z);
 
             //Size of hole, sizef 1 - hole of one chunk, size 0.5 - each chunk half
             Vector2 holeSize = new Vector2(maxScaleSize, maxScaleSize);
 
             //Calculate y downside
-            float yPosition = prefabInstance.transform.position.y - prefabInstance.transform.localScale.y * 0.5f - 0.01f;
+            float yPosition = prefabInstance.transform.position.y - instanceBounds.size.y * 0.5f - 0.01f;
 
             //Calculate point0 at terrain to avoir hole in terrain
-            Vector2 position0 = currentChunk.RealPositionToGrid(prefabInstance.transform.position - prefabInstance.transform.localScale * 0.5f, regionSize, dataSize) - Vector2.one;
+            Vector2 position0 = currentChunk.RealPositionToGrid(prefabInstance.transform.position - instanceBounds.size * 0.5f, regionSize, dataSize) - Vector2.one;
 
             AffectedRegion region = new AffectedRegion(null, new Rect(position0, holeSize));
 

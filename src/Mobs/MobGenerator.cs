@@ -18,6 +18,8 @@ namespace Mobs
 		private ChunkIndex index;
 		private Chunk chunk;
 		private MonoBehaviour coroutineProvider;
+		private Coroutine updating;
+		private bool placing;
 
 		public MobGenerator(MonoBehaviour coroutineProvider, ChunkIndex index, ChunkInitDTO dto)
 		{
@@ -49,19 +51,32 @@ namespace Mobs
 		{
 			if (chunkMobs == null)
 				chunkMobs = dto.mobProvider.GetOrCreateMobsForData(index, data.colors, dto.dataSize);
-			coroutineProvider.StartCoroutine(UpdateMobsCoroutine(data, lod));
+			// A pass still under way is stopped, so it cannot show mobs at its older detail level.
+			if (updating != null)
+				coroutineProvider.StopCoroutine(updating);
+			updating = coroutineProvider.StartCoroutine(UpdateMobsCoroutine(data, lod));
 		}
 
 		public void UpdateMobs(int lod)
 		{
-			// Only changes detail level for mobs already spawned. It creates and places nothing.
-			coroutineProvider.StartCoroutine(UpdateMobLod(lod));
+			// Only changes detail level for mobs already spawned. It creates and places nothing,
+			// unless a placing pass is still under way or ran while the mobs were hidden: then
+			// placing runs again at this level.
+			if (placing)
+			{
+				UpdateMobs(chunk.GetOrCreateChunkData(), lod);
+				return;
+			}
+			if (updating != null)
+				coroutineProvider.StopCoroutine(updating);
+			updating = coroutineProvider.StartCoroutine(UpdateMobLod(lod));
 		}
 
 		public IEnumerator UpdateMobsCoroutine(ChunkData data, int lod)
 		{
 			if (chunkMobs == null)
 				yield break;
+			placing = true;
 			for (int i = 0; i < chunkMobs.Count; i++)
 			{
 				// LOD above 3 hides the mob without destroying it, so a lower LOD can show it
@@ -89,6 +104,8 @@ namespace Mobs
 				// One mob per frame spreads instantiation and placement over several frames.
 				yield return new WaitForEndOfFrame();
 			}
+			// Above LOD 3 the pass created and placed nothing, so it is still owed.
+			placing = lod > 3;
 		}
 
 		public IEnumerator UpdateMobLod(int lod)

@@ -30,7 +30,10 @@ namespace Mobs
 			biomFlags = info.biomFlags;
 			limitPerChunk = info.limitPerChunk;
 			spawnProbability = info.spawnProbability;
+			groupingProbability = info.groupingProbability;
+			movementLogic = info.movementLogic;
 			moveSpeed = info.moveSpeed;
+			minimalGroupSize = info.minimalGroupSize;
 		}
 	}
 

@@ -20,6 +20,7 @@ namespace Structures
 		private ChunkIndex index;
 		Chunk chunk;
 		MonoBehaviour coroutineProvider;
+		Coroutine updating;
 
 		public StructureGenerator(MonoBehaviour coroutineProvider, ChunkIndex index, ChunkInitDTO dto) {
 			this.coroutineProvider = coroutineProvider;
@@ -31,14 +32,17 @@ namespace Structures
 
 		/// <summary>
 		/// The structure list and affected regions are fetched once per generator; later calls only
-		/// rerun placement for the given level of detail.
+		/// rerun placement for the given level of detail, stopping a placement still under way.
 		/// </summary>
 		public void UpdateStructures(ChunkData data, int lod) {
 			if (chunkStructures == null) {
 				chunkStructures = dto.structureProvider.GetOrCreateStructuresForData(index, data.colors, dto.dataSize);
 				GetStructureAffectedVertices();
 			}
-			coroutineProvider.StartCoroutine(UpdateStructuresCoorutine(data, lod));
+			if (updating != null) {
+				coroutineProvider.StopCoroutine(updating);
+			}
+			updating = coroutineProvider.StartCoroutine(UpdateStructuresCoorutine(data, lod));
 		}
 
 		/// <summary>
@@ -99,6 +103,7 @@ namespace Structures
 		private void RemoveStructures(List<StructureInstanceData> toRemove) {
 			toRemove.ForEach((StructureInstanceData item) => {
 				chunkStructures.Remove(item);
+				structureAffectedRects.Remove(item);
 				if (structures.ContainsKey(item.GetHashCode())) {
 					if (structures[item.GetHashCode()] != null) {
 						GameObject.Destroy(structures[item.GetHashCode()].gameObject);

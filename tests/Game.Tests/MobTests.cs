@@ -57,6 +57,9 @@ namespace Game.Tests
             var index = new ChunkIndex(0, 0, 0);
             var home = chunks[index].mobGenerator.mobs.Values;
             Assert.NotEmpty(home);
+            // A nearer detail still being shown mob by mob gives way to the far one that follows.
+            Player.position = new Vector3(50, 0, 10);
+            Engine.Step();
             Player.position = new Vector3(230, 0, 10);
             Engine.Steps(5);
             Assert.All(home, m => Assert.False(m.gameObject.activeSelf));

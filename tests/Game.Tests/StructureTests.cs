@@ -73,6 +73,15 @@ namespace Game.Tests
             bool Placed() => WorldSupervisor.instance.chunkCreator.TryToGetChunk(ChunkIndex.GetFromPosition(at, 20)).structureGenerator.structures.Values.Any(s =>
                 s.runtimeData.prefabID == "Crate" && s.runtimeData.shouldSave && Vector3.Distance(at, s.transform.position) < 0.01f && Mathf.Abs(s.transform.eulerAngles.y - 10) < 0.01f);
             Assert.True(Placed());
+            // A hut flattens the ground under its whole footprint, three grid points a side.
+            Player.transform.position += new Vector3(-4, 0, 0);
+            module = Pick<FurniturePlacingModule>("Hut");
+            Engine.Steps(3);
+            module.apply.onClick.Invoke();
+            Engine.Steps(5);
+            BasicStructure hut = Owned(null).Single(s => s.runtimeData.prefabID == "Hut" && s.runtimeData.shouldSave);
+            float[,] points = WorldSupervisor.instance.chunkCreator.TryToGetChunk(ChunkIndex.GetFromPosition(hut.transform.position, 20)).GetOrCreateChunkData().points;
+            Assert.Equal(9, points.Cast<float>().Count(p => Mathf.Abs(p - hut.transform.position.y) < 0.001f));
             GameRun.Reload();
             Assert.True(Placed());
         }
@@ -222,10 +231,17 @@ namespace Game.Tests
             }
             Check(true);
             Assert.True(groups > 0);
+            // An empty slot in the group list is passed over.
+            world.structureSupervisor.possibleGroups.Add(null);
+            world.structureSupervisor.Init();
+            Assert.Same(camp, world.structureSupervisor.GetRandomGroup(WorldGenerator.PixelColorsProvider.PixelType.Grass, camp.sizeClass));
 
-            // Far off, more chunks are made and the first ones' structures hidden, then shown again.
+            // Far off, more chunks are made and the first ones' structures hidden, then shown again;
+            // a nearer detail still being placed structure by structure gives way to the far one.
             var home = world.chunkCreator.TryToGetChunk(new ChunkIndex(0, 0, 0)).structureGenerator.structures.Values;
-            Player.transform.position += new Vector3(80, 0, 0);
+            Player.transform.position += new Vector3(40, 0, 0);
+            Engine.Step();
+            Player.transform.position += new Vector3(40, 0, 0);
             Engine.Steps(30);
             Assert.All(home, s => Assert.False(s.gameObject.activeSelf));
             Player.transform.position -= new Vector3(80, 0, 0);
