@@ -19,7 +19,7 @@ public class MobsSupervisor : MonoBehaviour
 	public void Init()
 	{
 		InitDictionaries();
-		mobList.possibleMobs.ForEach(AddMobToThings);
+		mobList.possibleMobs.ForEach(AddMobToDictionaries);
 	}
 
 	private void InitDictionaries()
@@ -27,7 +27,7 @@ public class MobsSupervisor : MonoBehaviour
 		mobsForBioms = new Dictionary<PixelColorsProvider.PixelType, List<Mobs.MobInfo>>();
 		nameToInfo = new Dictionary<string, Mobs.MobInfo>();
 		// Every terrain kind gets a list up front, so mobsForBioms[type] always exists in
-		// AddMobToThings.
+		// AddMobToDictionaries.
 		foreach (var i in Enum.GetValues(typeof(PixelColorsProvider.PixelType)))
 		{
 			var type = (PixelColorsProvider.PixelType) i;
@@ -35,7 +35,7 @@ public class MobsSupervisor : MonoBehaviour
 		}
 	}
 
-	private void AddMobToThings(Mobs.MobInfo mob)
+	private void AddMobToDictionaries(Mobs.MobInfo mob)
 	{
 		if (mob == null)
 		{

@@ -43,10 +43,10 @@ public class StructureSupervisor : MonoBehaviour
             structuresForBioms.Add(colorType, new List<StructureToPlace>());
             groupsForBioms.Add(colorType, new List<StructureGroup>());
             foreach (var sizes in System.Enum.GetValues(typeof(SizeClass))) {
-                groupsByBiomsAndSize.Add(GetBiomSizeIndentifier(colorType, (SizeClass)sizes), new List<StructureGroup>());
+                groupsByBiomsAndSize.Add(GetBiomSizeIdentifier(colorType, (SizeClass)sizes), new List<StructureGroup>());
             }
             foreach (var types in System.Enum.GetValues(typeof(Type))) {
-                structuresByBiomAndType.Add(GetBiomTypeIndentifier(colorType, (Type)types), new List<StructureToPlace>());
+                structuresByBiomAndType.Add(GetBiomTypeIdentifier(colorType, (Type)types), new List<StructureToPlace>());
             }
         }
         foreach (var item in System.Enum.GetValues(typeof(Type))) {
@@ -57,11 +57,11 @@ public class StructureSupervisor : MonoBehaviour
     /// <summary>
     /// Combined key relies on biom values staying below 315, otherwise two pairs could collide.
     /// </summary>
-    int GetBiomSizeIndentifier(PixelColorsProvider.PixelType pixelType, SizeClass size) {
+    int GetBiomSizeIdentifier(PixelColorsProvider.PixelType pixelType, SizeClass size) {
         return (int)pixelType + (int)size * 315;
     }
 
-    int GetBiomTypeIndentifier(PixelColorsProvider.PixelType pixelType, Type sType) {
+    int GetBiomTypeIdentifier(PixelColorsProvider.PixelType pixelType, Type sType) {
         return (int)pixelType + (int)sType * 315;
     }
 
@@ -72,11 +72,11 @@ public class StructureSupervisor : MonoBehaviour
     public void Init() {
         InitDictionaries();
         InitGroups();
-        possibleStructures.ForEach(AddStructureToThings);
-        possibleGroups.ForEach(AddGroupToThings);
+        possibleStructures.ForEach(AddStructureToDictionaries);
+        possibleGroups.ForEach(AddGroupToDictionaries);
     }
 
-    private void AddGroupToThings(StructureGroup structureGroup)
+    private void AddGroupToDictionaries(StructureGroup structureGroup)
     {
         if (structureGroup == null) {
             return;
@@ -85,7 +85,7 @@ public class StructureSupervisor : MonoBehaviour
             PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)value;
             // The biom is a flags value, so one entry can be listed under several bioms.
             if (ShouldAddToBiom(structureGroup.allowedBioms, colorType)) {
-                groupsByBiomsAndSize[GetBiomSizeIndentifier(colorType, structureGroup.sizeClass)].Add(structureGroup);
+                groupsByBiomsAndSize[GetBiomSizeIdentifier(colorType, structureGroup.sizeClass)].Add(structureGroup);
                 groupsForBioms[colorType].Add(structureGroup);
             }
         }
@@ -99,7 +99,7 @@ public class StructureSupervisor : MonoBehaviour
         }
     }
 
-    private void AddStructureToThings(StructureInfo structure)
+    private void AddStructureToDictionaries(StructureInfo structure)
     {
         if (structure == null) {
             return;
@@ -115,7 +115,7 @@ public class StructureSupervisor : MonoBehaviour
             if (ShouldAddToBiom(structure.biomFlags, colorType)) {
                 StructureToPlace placeStructure = new StructureToPlace(structure);
                 structuresForBioms[colorType].Add(placeStructure);
-                structuresByBiomAndType[GetBiomTypeIndentifier(colorType, structure.type)].Add(placeStructure);
+                structuresByBiomAndType[GetBiomTypeIdentifier(colorType, structure.type)].Add(placeStructure);
             }
         }
     }
@@ -134,7 +134,7 @@ public class StructureSupervisor : MonoBehaviour
     /// <summary>
     /// Returns null for unknown IDs; otherwise a fresh instance of the prefab each call.
     /// </summary>
-    public BasicStructure GetStructureDoPlace(string id) {
+    public BasicStructure GetStructureToPlace(string id) {
         BasicStructure structure = null;
         if (nameToInfo.ContainsKey(id)) {
             StructureInfo info = nameToInfo[id];
@@ -171,7 +171,7 @@ public class StructureSupervisor : MonoBehaviour
     }
 
     public List<StructureToPlace> GetStructuresPerBiomOfType(PixelColorsProvider.PixelType biom, Structures.Type sType) {
-        return structuresByBiomAndType[GetBiomTypeIndentifier(biom, sType)];
+        return structuresByBiomAndType[GetBiomTypeIdentifier(biom, sType)];
     }
 
     public List<StructureToPlace> GetStructuresPerBiom(Color color) {
@@ -209,7 +209,7 @@ public class StructureSupervisor : MonoBehaviour
     /// Returns null when no group fits the biom and size.
     /// </summary>
     public StructureGroup GetRandomGroup(PixelColorsProvider.PixelType biom, SizeClass size) {
-        int id = GetBiomSizeIndentifier(biom, size);
+        int id = GetBiomSizeIdentifier(biom, size);
         if (groupsByBiomsAndSize[id].Count > 0)
             return groupsByBiomsAndSize[id].GetRandomItem();
         return null;

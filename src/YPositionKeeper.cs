@@ -21,9 +21,9 @@ public class YPositionKeeper : MonoBehaviour
         bounds =  Common.Utils.RenderersBounds.MaximumBounds(gameObject);
     }
 
-    void PerformRaycasts(out float highest, out bool hittedAll ) {
+    void PerformRaycasts(out float highest, out bool hitAll ) {
         highest = float.MinValue;
-        hittedAll = true;
+        hitAll = true;
         // Reset each pass so the distance reflects only this frame's hits.
         lowestValue = float.MinValue;
             foreach (var point in raycastPoints)
@@ -40,18 +40,18 @@ public class YPositionKeeper : MonoBehaviour
                         lowestValue = hit.distance;
                     }
                 } else {
-                    hittedAll = false;
+                    hitAll = false;
 
                 }
             }    
     }
 
-    void ChangeTargetPosition(bool hittedAll, float highest) {
+    void ChangeTargetPosition(bool hitAll, float highest) {
         // Clamped just below the limit so the next upward step cannot overshoot it in one frame.
         if (transform.position.y > heightLimit) {
             transform.position = transform.position.WithY(heightLimit - upSpeed);
         }
-        if (!hittedAll) {
+        if (!hitAll) {
             transform.position = transform.position.Add(0 , upSpeed, 0);
         } else if (keepAtGround) {
             // Offsets by the renderer bounds so the bottom of the object, not its centre, sits at
@@ -63,8 +63,8 @@ public class YPositionKeeper : MonoBehaviour
     void Update()
     {
         float highest;
-        bool hittedAll;
-        PerformRaycasts(out highest, out hittedAll);
-        ChangeTargetPosition(hittedAll, highest);
+        bool hitAll;
+        PerformRaycasts(out highest, out hitAll);
+        ChangeTargetPosition(hitAll, highest);
     }
 }

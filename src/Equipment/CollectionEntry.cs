@@ -76,12 +76,12 @@ namespace Equipment
         /// </summary>
         public static CollectableKeeper Init()
         {
-            CollectableKeeper destroyableStructureKeeper = Load(GetPrefsKey());
+            CollectableKeeper keeper = Load(GetPrefsKey());
 
-            if (destroyableStructureKeeper == null)
-                destroyableStructureKeeper = new CollectableKeeper();
+            if (keeper == null)
+                keeper = new CollectableKeeper();
 
-            return destroyableStructureKeeper;
+            return keeper;
         }
 
         public static string GetPrefsKey()

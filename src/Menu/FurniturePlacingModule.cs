@@ -25,7 +25,7 @@ namespace Menu {
         public Color disabledColor = Color.red;
 
         private GameObject prefabInstance;
-        private YPositionKeeper yKeepper;
+        private YPositionKeeper yKeeper;
 
         private TriggerIndicator addedCollider;
         private GameObject box;
@@ -98,19 +98,19 @@ namespace Menu {
             prefabInstance.transform.localPosition = new Vector3(0, instanceBounds.size.y * 0.5f, maxDistance);
             prefabInstance.transform.localScale = Vector3.one;
 
-            yKeepper = prefabInstance.AddComponent<YPositionKeeper>();
-            yKeepper.upSpeed = 0.1f;
-            yKeepper.height = 0.01f;
+            yKeeper = prefabInstance.AddComponent<YPositionKeeper>();
+            yKeeper.upSpeed = 0.1f;
+            yKeeper.height = 0.01f;
 
             // The centre and four diagonal offsets of half a unit replace any default probe
             // points.
-            yKeepper.raycastPoints.Clear();
+            yKeeper.raycastPoints.Clear();
 
-            yKeepper.raycastPoints.Add(new Vector3(0, 0, 0));
-            yKeepper.raycastPoints.Add(new Vector3(0.5f, 0, 0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(-0.5f, 0, 0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(0.5f, 0, -0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(-0.5f, 0, -0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(0, 0, 0));
+            yKeeper.raycastPoints.Add(new Vector3(0.5f, 0, 0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(-0.5f, 0, 0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(0.5f, 0, -0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(-0.5f, 0, -0.5f));
         }
         
         public override void OnSetActive(ModuleStartData data) {
@@ -267,13 +267,13 @@ namespace Menu {
         }
 
         void AddToChunk(AffectedRegion region, List<StructureInstanceData> elements) {
-            ChunkCreator worldCreator = WorldSupervisor.instance.chunkCreator;
+            ChunkCreator chunkCreator = WorldSupervisor.instance.chunkCreator;
 
             int regionSize = WorldSupervisor.instance.worldConfig.sizeOfChunk;
 
             ChunkIndex currentChunk = ChunkIndex.GetFromPosition(prefabInstance.transform.position, regionSize);
 
-            Chunk chunk = worldCreator.TryToGetChunk(currentChunk);
+            Chunk chunk = chunkCreator.TryToGetChunk(currentChunk);
 
             chunk.structureGenerator.AddStructure(region, default(Bounds), false, elements.ToArray());
             // Only the first element is force-placed; Apply always passes a single one.

@@ -36,7 +36,7 @@ namespace Menu {
         GameObject cubeInstance;
         GameObject cubeVisual;
         GameObject placementGridInstance;
-        YPositionKeeper yKeepper;
+        YPositionKeeper yKeeper;
 
         bool placingAllowed = true;
         bool inCollision = true;
@@ -86,16 +86,16 @@ namespace Menu {
             mover.item = cubeInstance;
             mover.inputReader = WorldSupervisor.instance.GetPlayerScript().inputReader;
 
-            yKeepper = cubeInstance.AddComponent<YPositionKeeper>();
-            yKeepper.height = 0.01f;
-            yKeepper.raycastPoints.Clear();
+            yKeeper = cubeInstance.AddComponent<YPositionKeeper>();
+            yKeeper.height = 0.01f;
+            yKeeper.raycastPoints.Clear();
             // Five probe points, the centre and four corners, sit at the bottom face of a unit
             // box, so the lowest ground value reflects the worst corner.
-            yKeepper.raycastPoints.Add(new Vector3(0.0f, -0.5f, 0.0f));
-            yKeepper.raycastPoints.Add(new Vector3(0.5f, -0.5f, 0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(-0.5f, -0.5f, 0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(0.5f, -0.5f, -0.5f));
-            yKeepper.raycastPoints.Add(new Vector3(-0.5f, -0.5f, -0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(0.0f, -0.5f, 0.0f));
+            yKeeper.raycastPoints.Add(new Vector3(0.5f, -0.5f, 0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(-0.5f, -0.5f, 0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(0.5f, -0.5f, -0.5f));
+            yKeeper.raycastPoints.Add(new Vector3(-0.5f, -0.5f, -0.5f));
 
             // The grid is scaled relative to a base distance of 5 and the shader gets the distance
             // divided back by that scale, so the shader value always stays 5; with allowedDistance
@@ -181,7 +181,7 @@ namespace Menu {
             // A lowest ground value at or above allowedYDiff counts as a terrain problem and
             // blocks placement; overlap with player structures only changes the tint and triggers
             // a confirmation.
-            EnablePlacing(yKeepper.lowestValue >= allowedYDiff, withStructures);
+            EnablePlacing(yKeeper.lowestValue >= allowedYDiff, withStructures);
         }
 
         public override void OnDeactivate() {

@@ -5,18 +5,18 @@ using UnityEngine;
 namespace Mobs
 {
 	/// <summary>
-	/// Keeps each chunk's mob list in memory and marks every chunk written through SetIndexMobs in
-	/// dirt.
+	/// Keeps each chunk's mob list in memory and marks every chunk written through SetIndexMobs as
+	/// dirty.
 	/// </summary>
 	public class MobDataKeeper
 	{
 		private Dictionary<ChunkIndex, List<MobInstanceData>> _loadedData;
-		private Dictionary<ChunkIndex, bool> dirt;
+		private Dictionary<ChunkIndex, bool> dirty;
 
 		public MobDataKeeper()
 		{
 			_loadedData = new Dictionary<ChunkIndex, List<MobInstanceData>>();
-			dirt = new Dictionary<ChunkIndex, bool>();
+			dirty = new Dictionary<ChunkIndex, bool>();
 		}
 
 		/// <summary>
@@ -43,7 +43,7 @@ namespace Mobs
 			{
 				mobs.AddRange(LoadMobsForIndex(index));
 			}
-			dirt[index] = true;
+			dirty[index] = true;
 			_loadedData[index] = mobs;
 		}
 
@@ -92,12 +92,12 @@ namespace Mobs
 		public void SaveToFile()
 		{
 			CheckAndCreateFolder();
-			foreach (var index in dirt.Keys)
+			foreach (var index in dirty.Keys)
 			{
 				var list = new MobInstanceDataList { mobs = _loadedData[index] };
 				File.WriteAllText(GetFilePath(index), JsonUtility.ToJson(list));
 			}
-			dirt.Clear();
+			dirty.Clear();
 		}
 	}
 

@@ -45,11 +45,11 @@ namespace Mobs
 			// then 0.8 and probToPass 0.5, the second is picked. If none exceeds it, the result is
 			// null.
 			var probToPass = 1f - Random.Range(0f, 1f);
-			foreach (var i in list)
+			foreach (var info in list)
 			{
-				if (i.spawnProbability > probToPass)
+				if (info.spawnProbability > probToPass)
 				{
-					return i;
+					return info;
 				}
 			}
 

@@ -42,7 +42,7 @@ namespace Structures
 			if (updating != null) {
 				coroutineProvider.StopCoroutine(updating);
 			}
-			updating = coroutineProvider.StartCoroutine(UpdateStructuresCoorutine(data, lod));
+			updating = coroutineProvider.StartCoroutine(UpdateStructuresCoroutine(data, lod));
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace Structures
 		/// Above level of detail 3 existing structures are hidden and none are created; otherwise
 		/// one structure is shown and placed per frame to spread the cost.
 		/// </summary>
-		public IEnumerator UpdateStructuresCoorutine(ChunkData data, int lod) {
+		public IEnumerator UpdateStructuresCoroutine(ChunkData data, int lod) {
 			if (chunkStructures == null) {
 				yield break;
 			}
@@ -207,7 +207,7 @@ namespace Structures
 		}
 
 		private BasicStructure CreateStructure(float[,] values, StructureInstanceData data, int lod) {
-			BasicStructure structure = dto.structureSpawner.GetStructureDoPlace(data.prefabID);
+			BasicStructure structure = dto.structureSpawner.GetStructureToPlace(data.prefabID);
 			structure.Init(data, lod);
 			structures[data.GetHashCode()] = structure;
 			return structure;
