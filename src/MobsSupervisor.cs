@@ -28,9 +28,8 @@ public class MobsSupervisor : MonoBehaviour
 		nameToInfo = new Dictionary<string, Mobs.MobInfo>();
 		// Every terrain kind gets a list up front, so mobsForBioms[type] always exists in
 		// AddMobToDictionaries.
-		foreach (var i in Enum.GetValues(typeof(PixelColorsProvider.PixelType)))
+		foreach (PixelColorsProvider.PixelType type in Enum.GetValues(typeof(PixelColorsProvider.PixelType)))
 		{
-			var type = (PixelColorsProvider.PixelType) i;
 			mobsForBioms.Add(type, new List<Mobs.MobInfo>());
 		}
 	}
@@ -50,9 +49,8 @@ public class MobsSupervisor : MonoBehaviour
 
 		// A later entry with the same mobName replaces the earlier one.
 		nameToInfo[mob.mobName] = mob;
-		foreach (var i in Enum.GetValues(typeof(PixelColorsProvider.PixelType)))
+		foreach (PixelColorsProvider.PixelType type in Enum.GetValues(typeof(PixelColorsProvider.PixelType)))
 		{
-			var type = (PixelColorsProvider.PixelType) i;
 			if (ShouldAddToBiom(mob.biomFlags, type))
 			{
 				mobsForBioms[type].Add(mob);

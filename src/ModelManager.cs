@@ -10,7 +10,7 @@ public class PromoSettingsModule : ModelModule
 
     private string keyFlyingTime()
     {
-        return $"promo.flyingtime";
+        return "promo.flyingtime";
     }
 
     public override void FillModelDescription(Common.Model.ModelDescription descriptions)
@@ -45,12 +45,12 @@ public class ResourcesSettingsModule : ModelModule
 
     private string keyResourcesGatherTime()
     {
-        return $"resources.gather";
+        return "resources.gather";
     }
 
     private string keyResourcesRefresh()
     {
-        return $"resources.refresh";
+        return "resources.refresh";
     }
 
     /// <summary>
@@ -102,7 +102,7 @@ public class ModelManager : AbstractModelManager
 
     protected override int modelVersion
     {
-        get { return (int)0; }
+        get { return 0; }
     }
 
     /// <summary>

@@ -72,7 +72,7 @@ public class StructureInfo : BaseStructure
 		if (prefab == null) {
 			return false;
 		}
-		if (prefab.GetComponent<BasicStructure>() != null || prefab.GetComponent<BasicStructure>() != null) {
+		if (prefab.GetComponent<BasicStructure>() != null) {
 			return true;
 		}
 		return false;

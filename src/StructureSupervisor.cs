@@ -38,19 +38,18 @@ public class StructureSupervisor : MonoBehaviour
         structuresByBiomAndType = new Dictionary<int, List<StructureToPlace>>();
         // Every biom and type or size combination gets an empty list up front, so the indexer
         // lookups later never miss a key.
-        foreach (var pixelType in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
-            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)pixelType;
+        foreach (PixelColorsProvider.PixelType colorType in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
             structuresForBioms.Add(colorType, new List<StructureToPlace>());
             groupsForBioms.Add(colorType, new List<StructureGroup>());
-            foreach (var sizes in System.Enum.GetValues(typeof(SizeClass))) {
-                groupsByBiomsAndSize.Add(GetBiomSizeIdentifier(colorType, (SizeClass)sizes), new List<StructureGroup>());
+            foreach (SizeClass size in System.Enum.GetValues(typeof(SizeClass))) {
+                groupsByBiomsAndSize.Add(GetBiomSizeIdentifier(colorType, size), new List<StructureGroup>());
             }
-            foreach (var types in System.Enum.GetValues(typeof(Type))) {
-                structuresByBiomAndType.Add(GetBiomTypeIdentifier(colorType, (Type)types), new List<StructureToPlace>());
+            foreach (Type type in System.Enum.GetValues(typeof(Type))) {
+                structuresByBiomAndType.Add(GetBiomTypeIdentifier(colorType, type), new List<StructureToPlace>());
             }
         }
-        foreach (var item in System.Enum.GetValues(typeof(Type))) {
-            structuresByType[(Type)item] = new List<StructureToPlace>();
+        foreach (Type type in System.Enum.GetValues(typeof(Type))) {
+            structuresByType[type] = new List<StructureToPlace>();
         }
     }
 
@@ -81,8 +80,7 @@ public class StructureSupervisor : MonoBehaviour
         if (structureGroup == null) {
             return;
         }
-        foreach(var value in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
-            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)value;
+        foreach(PixelColorsProvider.PixelType colorType in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
             // The biom is a flags value, so one entry can be listed under several bioms.
             if (ShouldAddToBiom(structureGroup.allowedBioms, colorType)) {
                 groupsByBiomsAndSize[GetBiomSizeIdentifier(colorType, structureGroup.sizeClass)].Add(structureGroup);
@@ -110,8 +108,7 @@ public class StructureSupervisor : MonoBehaviour
         // A duplicate name overwrites the earlier entry in the name lookup but keeps both in the
         // lists.
         nameToInfo[structure.structName] = structure;
-        foreach(var value in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
-            PixelColorsProvider.PixelType colorType = (PixelColorsProvider.PixelType)value;
+        foreach(PixelColorsProvider.PixelType colorType in System.Enum.GetValues(typeof(PixelColorsProvider.PixelType))) {
             if (ShouldAddToBiom(structure.biomFlags, colorType)) {
                 StructureToPlace placeStructure = new StructureToPlace(structure);
                 structuresForBioms[colorType].Add(placeStructure);

@@ -146,10 +146,7 @@ namespace Equipment
             if (string.IsNullOrEmpty(json))
                 return null;
 
-            CollectableKeeper result = new CollectableKeeper(JsonUtility.FromJson<SerializableDictionary<string, CollectionEntry>>(json));
-
-
-            return result;
+            return new CollectableKeeper(JsonUtility.FromJson<SerializableDictionary<string, CollectionEntry>>(json));
         }
         #endregion
     }

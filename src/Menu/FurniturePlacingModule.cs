@@ -233,7 +233,7 @@ namespace Menu {
             Vector2 localPos = chunkPos.RealPositionToGrid(prefabInstance.transform.position, WorldSupervisor.instance.worldConfig.sizeOfChunk, WorldSupervisor.instance.worldConfig.dataSize);
 
             // Only the yaw is stored as rotation, together with the world-space scale.
-            StructureInstanceData newStructureData = new StructureInstanceData(
+            return new StructureInstanceData(
                 structureInfo.structName,
                 localPos,
                 Vector3.zero,
@@ -242,8 +242,6 @@ namespace Menu {
                 prefabInstance.transform.lossyScale,
                 true
             ) { yPosition = prefabInstance.transform.position.y };
-
-            return newStructureData;
         }
 
         /// <summary>

@@ -241,18 +241,17 @@ namespace Menu {
         }
 
         GameplayModule CreateModule(GameplayModules module) {
-            GameplayModule possibleModel = possibleGamePlaymodules.Find((GameplayModule mod) => {
+            GameplayModule prefab = possibleGamePlaymodules.Find((GameplayModule mod) => {
                 return mod.moduleType == module;
             });
-            GameplayModule instance = GameObject.Instantiate(possibleModel);
-            GameplayModule instanceBehaviour = instance.GetComponent<GameplayModule>();
+            GameplayModule instance = GameObject.Instantiate(prefab);
             instance.transform.SetParent(this.connector.transform);
-            instanceBehaviour.Init(this);
+            instance.Init(this);
 
             // Reset after parenting so the module sits centred at unit scale under the connector.
             instance.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             instance.transform.localScale = Vector3.one;
-            return instanceBehaviour;
+            return instance;
         }
     }
 

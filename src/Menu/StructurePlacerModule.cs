@@ -76,7 +76,7 @@ namespace Menu {
         void CreateCube(Vector3 position, Vector3 size) {
             // X and Z are snapped to whole units while Y is kept, so the box starts on the grid at
             // the player's height.
-            position = new Vector3((int) Mathf.RoundToInt(position.x), position.y, (int) Mathf.RoundToInt(position.z));
+            position = new Vector3(Mathf.RoundToInt(position.x), position.y, Mathf.RoundToInt(position.z));
             cubeInstance = Instantiate(placementCube);
             // Lifts the box by half its height so its base sits at the given position.
             cubeInstance.transform.position = position + new Vector3(0, size.y * 0.5f, 0);
@@ -173,7 +173,6 @@ namespace Menu {
         }
 
         public void CheckIfCanPlace() {
-            AffectedRegion placement = GetRegionFromCube();
             Chunk chunk = GetChunk();
 
             bool withStructures =
@@ -392,8 +391,6 @@ namespace Menu {
             // The grid origin is shifted back one cell in both axes.
             AffectedRegion region = new AffectedRegion(null, new Rect(pos -Vector2.one, regionSize));
             region.posY = yPosition;
-
-            Vector3 point = new Vector3(region.region.center.x, yPosition, region.region.center.y);
             return region;
         }
 

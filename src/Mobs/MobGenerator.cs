@@ -173,7 +173,7 @@ namespace Mobs
 
 		private void PlaceMob(Mob obj, float[,] values, Vector2 placePos, Vector3 offset)
 		{
-			Vector2 mobTrianglePoint = Vector3.zero;
+			Vector2 mobTrianglePoint = Vector2.zero;
 			Vector3 mobWorldPosition = Vector3.zero;
 
 			obj.gameObject.transform.SetParent(coroutineProvider.transform);
